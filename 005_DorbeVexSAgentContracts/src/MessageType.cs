@@ -1,0 +1,21 @@
+using System.Runtime.Serialization;
+
+namespace DorbeVex.SAgent.Contracts
+{
+    /// <summary>
+    /// Members are exchanged by name; Warning, Notify and Error take 1, 2 and 3 by declaration
+    /// order.
+    /// </summary>
+    [DataContract]
+    public enum MessageType : byte
+    {
+        [EnumMember]
+        Info = 0,			// used for information messages
+        [EnumMember]
+        Warning,			// used for non-critical issues
+        [EnumMember]
+        Notify,			// used for online notifications of volume uploads and completions
+        [EnumMember]
+        Error				// used for critical issues
+    }
+}

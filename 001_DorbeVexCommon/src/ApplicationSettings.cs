@@ -18,7 +18,7 @@ namespace DorbeVex.Common
 		public const string EndTimeFormat = "HH:mm:ss";
 		public const string EndTimeParameter = "endtime";
 
-		private static readonly ApplicationConfigReader _appConfigReader = new ApplicationConfigReader();
+		private static readonly XmlConfigStore _appConfigReader = new XmlConfigStore();
 
 		/// <summary>
 		/// Static field initializers run in textual order before the static constructor, so
@@ -41,7 +41,7 @@ namespace DorbeVex.Common
 			{
 				// Load returning false means the file was not found; it is rethrown below wrapped
 				// like any other load error.
-				if (!_appConfigReader.Load(RebrandingFile))
+				if (!_appConfigReader.LoadFromXml(RebrandingFile))
 				{
 					throw new Exception("Unable to find the configuration file " + RebrandingFile);
 				}
@@ -639,12 +639,12 @@ namespace DorbeVex.Common
 
 		private static string GetString(string key)
 		{
-			return _appConfigReader.GetString(key);
+			return _appConfigReader.GetSetting(key);
 		}
 
 		private static int GetInteger(string key)
 		{
-			return _appConfigReader.GetInteger(key);
+			return _appConfigReader.GetInt(key);
 		}
 
 		private static long GetLong(string key)
@@ -659,7 +659,7 @@ namespace DorbeVex.Common
 
 		private static bool GetBoolean(string key)
 		{
-			return _appConfigReader.GetBoolean(key);
+			return _appConfigReader.GetBool(key);
 		}
 
 		private static FileSize[] SizeOf(string key)

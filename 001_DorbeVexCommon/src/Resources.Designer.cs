@@ -3296,5 +3296,141 @@ namespace DorbeVex.Common
                 return ResourceManager.GetString("WizardSummary_InProgress", resourceCulture);
             }
         }
+        
+        public static string DB_BulkInsert_SQLite_Begin
+        {
+            get
+            {
+                return ResourceManager.GetString("DB_BulkInsert_SQLite_Begin", resourceCulture);
+            }
+        }
+        
+        public static string DB_BulkInsert_SQLite_Commit
+        {
+            get
+            {
+                return ResourceManager.GetString("DB_BulkInsert_SQLite_Commit", resourceCulture);
+            }
+        }
+        
+        public static string DB_ColumnExists_SQLite
+        {
+            get
+            {
+                return ResourceManager.GetString("DB_ColumnExists_SQLite", resourceCulture);
+            }
+        }
+        
+        public static string DB_ColumnName_SQLite
+        {
+            get
+            {
+                return ResourceManager.GetString("DB_ColumnName_SQLite", resourceCulture);
+            }
+        }
+        
+        public static string DB_Connection_String_SQLite
+        {
+            get
+            {
+                return ResourceManager.GetString("DB_Connection_String_SQLite", resourceCulture);
+            }
+        }
+        
+        public static string DB_Query_RowID_SQLite
+        {
+            get
+            {
+                return ResourceManager.GetString("DB_Query_RowID_SQLite", resourceCulture);
+            }
+        }
+        
+        public static string DefaultCulture
+        {
+            get
+            {
+                return ResourceManager.GetString("DefaultCulture", resourceCulture);
+            }
+        }
+        
+        public static string Exceptions_SQLiteAdapater_Connection_Param_DBConnection
+        {
+            get
+            {
+                return ResourceManager.GetString("Exceptions_SQLiteAdapater_Connection_Param_DBConnection", resourceCulture);
+            }
+        }
+        
+        public static string Exceptions_SQLiteAdapter_ColumnExists_Param_Column
+        {
+            get
+            {
+                return ResourceManager.GetString("Exceptions_SQLiteAdapter_ColumnExists_Param_Column", resourceCulture);
+            }
+        }
+        
+        public static string Exceptions_SQLiteAdapter_ColumnExists_Param_Table
+        {
+            get
+            {
+                return ResourceManager.GetString("Exceptions_SQLiteAdapter_ColumnExists_Param_Table", resourceCulture);
+            }
+        }
+        
+        public static string Exceptions_SQLiteAdapter_Connection_Param_Connection
+        {
+            get
+            {
+                return ResourceManager.GetString("Exceptions_SQLiteAdapter_Connection_Param_Connection", resourceCulture);
+            }
+        }
+        
+        public static string Exceptions_SQLiteAdapter_RowIDQuery_Param_TableName
+        {
+            get
+            {
+                return ResourceManager.GetString("Exceptions_SQLiteAdapter_RowIDQuery_Param_TableName", resourceCulture);
+            }
+        }
+        
+        public static string OperationNotSupported
+        {
+            get
+            {
+                return ResourceManager.GetString("OperationNotSupported", resourceCulture);
+            }
+        }
+        
+        public static string StandardConfigFile_Element
+        {
+            get
+            {
+                return ResourceManager.GetString("StandardConfigFile_Element", resourceCulture);
+            }
+        }
+        
+        public static string StandardConfigFile_ItemElement
+        {
+            get
+            {
+                return ResourceManager.GetString("StandardConfigFile_ItemElement", resourceCulture);
+            }
+        }
+        
+        public static string StandardConfigFile_ItemElement_Name
+        {
+            get
+            {
+                return ResourceManager.GetString("StandardConfigFile_ItemElement_Name", resourceCulture);
+            }
+        }
+        
+        public static string StandardConfigFile_ItemElement_Value
+        {
+            get
+            {
+                return ResourceManager.GetString("StandardConfigFile_ItemElement_Value", resourceCulture);
+            }
+        }
     }
 }

@@ -142,10 +142,9 @@ namespace DorbeVex.Common.DB
             {
                 schema.Generate(database);
                 
-                // Only the config schema defines a Settings table, so this insert succeeds only
-                // for the config database. For the protect and recover databases it is logged and
-                // throws after their schema has already been created.
-                database.ExecuteNonQuery("INSERT INTO Settings (Key, Value) VALUES ('Version', ?)", ApplicationSettings.VersionString);
+                // Only the config schema defines a Settings table.
+                if (schema is DbSchemaConfig)
+                    database.ExecuteNonQuery("INSERT INTO Settings (Key, Value) VALUES ('Version', ?)", ApplicationSettings.VersionString);
             }
 
             // Runs on every open, not only when the file is created.

@@ -7,4 +7,5 @@ export MONO_IOMAP=all
 mkdir -p /usr/share/DorbeVexBackup
 dotnet build DorbeVex.slnx -nologo -v q -clp:ErrorsOnly
 packages=$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')
-mono "$packages/xunit.runner.console/2.4.1/tools/net472/xunit.console.exe" tests/bin/Debug/net48/DorbeVex.Tests.dll -noshadow -parallel none "$@"
+# The client program's windows need a display: the tests run under Xvfb.
+xvfb-run -a mono "$packages/xunit.runner.console/2.4.1/tools/net472/xunit.console.exe" tests/bin/Debug/net48/DorbeVex.Tests.dll -noshadow -parallel none "$@"

@@ -383,6 +383,14 @@ namespace DorbeVex.Common
 			}
 		}
 
+		/// <summary>
+		/// The backup agent's service address, read by the agent's host and by its clients.
+		/// </summary>
+		public static string UrlAgent
+		{
+			get { return GetString(@"AgentUrl"); }
+		}
+
 		public static string TimeFormat
 		{
 			get { return InternalConstants.AppSettings.LongTimeFormat; }

@@ -5,7 +5,7 @@ using DorbeVex.Client.Library;
 using DorbeVex.Client.Library.AppServices;
 using DorbeVex.Client.Library.Core;
 using DorbeVex.Client.Library.Core.User;
-using DorbeVex.Client.Library.Global;
+using static DorbeVex.Client.Library.Global;
 using DorbeVex.Client.Library.MVP;
 using DorbeVex.Client.Library.Wizards;
 using DorbeVex.Common;

@@ -38,9 +38,16 @@ namespace DorbeVex.Stubs
 
         private static void OnOwnThread(Action action)
         {
-            var thread = new Thread(() => action());
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                try { action(); }
+                catch (Exception ex) { error = ex; }
+            });
             thread.Start();
             thread.Join();
+            if (error != null)
+                throw error;
         }
 
         /// <summary>

@@ -33,6 +33,7 @@ namespace DorbeVex.Stubs
             OnOwnThread(() =>
             {
                 Host<IUserAccountService>(new UserAccountService(Store));
+                Host<VALSAFEN.Contracts.Infiniscale.ClientMessaging.IClientMessagingService>(new MessagingService(Store));
             });
         }
 

@@ -90,7 +90,8 @@ static class Program
 
     public static void CheckForMessages(object state)
     {
-        if (!Environment.UserInteractive)
+        // Mono reports every process as not interactive; there the program's forms need a display anyway.
+        if (!Environment.UserInteractive && Type.GetType("Mono.Runtime") == null)
         {
             return;
         }

@@ -1,12 +1,48 @@
+using System.IO;
 using System.ServiceModel;
+using DorbeVex.Client.Library.Core.TaskSheduler;
 using DorbeVex.Common;
 using DorbeVex.Common.Logging;
+using DorbeVex.Integration.Scheduler;
 using DorbeVex.SAgent.Contracts;
 
 namespace DorbeVex.Client.Library.TaskSheduler
 {
     public static class TaskService
     {
+        public static string GetOnlineBackupTaskName(string login)
+        {
+            return string.Format("{0} online backup of {1}", ApplicationSettings.ApplicationName, login);
+        }
+
+        public static void DeleteTask(string taskName)
+        {
+            using (var scheduler = new Scheduler())
+                scheduler.DeleteTask(taskName);
+        }
+
+        /// <summary>
+        /// Saves the account's scheduled online backup: the client program at the given time, run as
+        /// the given Windows account when there is one.
+        /// </summary>
+        public static Task SaveOnlineBackupTask(string login, TaskTimeBase time, WindowsCredentials credentials)
+        {
+            using (var scheduler = new Scheduler())
+            {
+                Task task = scheduler.NewTask(GetOnlineBackupTaskName(login));
+                task.ApplicationName = Path.Combine(ApplicationSettings.ApplicationFolder, "DorbeVex.Client.exe");
+                if (time != null)
+                {
+                    task.Parameters = time.Parameters;
+                    task.Triggers.Add(time.CreateTrigger());
+                }
+                if (credentials != null)
+                    task.RunAs = credentials.User;
+                task.Save();
+                return task;
+            }
+        }
+
         /// <summary>
         /// Hands an online backup of the remembered account to the backup agent.
         /// </summary>

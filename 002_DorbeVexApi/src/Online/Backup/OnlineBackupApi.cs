@@ -74,9 +74,9 @@ namespace DorbeVex.Api.Online.Backup
             string username,
             string password)
         {
-            // The bool from ClientAPI is turned into GeneralError on failure; the exception detail
+            // The bool from ClientAPI is turned into UnexpectedError on failure; the exception detail
             // is only in the log.
-            ResultCode res = clientApi.SetProxySettings(enableProxy, address, port, username, password) ? ResultCode.Success : ResultCode.GeneralError;
+            ResultCode res = clientApi.SetProxySettings(enableProxy, address, port, username, password) ? ResultCode.Success : ResultCode.UnexpectedError;
             log.Info("SetProxySettings - [{0}]", res);
             return res;
         }

@@ -10,7 +10,7 @@ using DorbeVex.Client.Library.Recovery;
 using DorbeVex.Client.Library.Repositories;
 using DorbeVex.Client.Library.Repositories.Infrastructure;
 using DorbeVex.Client.Library.Tools;
-using FileVersion = DorbeVex.Api.Online.Recover.FileVersion;
+using FileVersion = DorbeVex.Api.Online.FileVersion;
 
 namespace DorbeVex.Api.Online.Recover
 {

@@ -383,6 +383,36 @@ namespace DorbeVex.Common
 			}
 		}
 
+		public static string UrlBackupServer
+		{
+			get { return GetUrl(@"BackupServerUrl"); }
+		}
+
+		public static string UrlUpload
+		{
+			get { return GetUrl(@"UploadUrl"); }
+		}
+
+		/// <summary>
+		/// The address at which the backup agent serves its monitors.
+		/// </summary>
+		public static string UrlAgent
+		{
+			get { return GetUrl(@"AgentUrl"); }
+		}
+
+		private static string GetUrl(string key)
+		{
+			var url = GetString(key);
+
+			if (string.IsNullOrEmpty(url))
+			{
+				throw new ConfigurationErrorsException(string.Format(MessageConstants.SettingsMissing, key));
+			}
+
+			return url.Trim().TrimEnd('/');
+		}
+
 		public static string TimeFormat
 		{
 			get { return InternalConstants.AppSettings.LongTimeFormat; }

@@ -3432,5 +3432,149 @@ namespace DorbeVex.Common
                 return ResourceManager.GetString("StandardConfigFile_ItemElement_Value", resourceCulture);
             }
         }
+        
+        public static string AuthenticateUser
+        {
+            get
+            {
+                return ResourceManager.GetString("AuthenticateUser", resourceCulture);
+            }
+        }
+        
+        public static string BackupAccountCompleted
+        {
+            get
+            {
+                return ResourceManager.GetString("BackupAccountCompleted", resourceCulture);
+            }
+        }
+        
+        public static string BackupAccountStart
+        {
+            get
+            {
+                return ResourceManager.GetString("BackupAccountStart", resourceCulture);
+            }
+        }
+        
+        public static string BackupCanceled
+        {
+            get
+            {
+                return ResourceManager.GetString("BackupCanceled", resourceCulture);
+            }
+        }
+        
+        public static string BackupFailed
+        {
+            get
+            {
+                return ResourceManager.GetString("BackupFailed", resourceCulture);
+            }
+        }
+        
+        public static string BackupModeFull
+        {
+            get
+            {
+                return ResourceManager.GetString("BackupModeFull", resourceCulture);
+            }
+        }
+        
+        public static string BackupModeIncremental
+        {
+            get
+            {
+                return ResourceManager.GetString("BackupModeIncremental", resourceCulture);
+            }
+        }
+        
+        public static string BackupRequestCreated
+        {
+            get
+            {
+                return ResourceManager.GetString("BackupRequestCreated", resourceCulture);
+            }
+        }
+        
+        public static string ErrorReportSent
+        {
+            get
+            {
+                return ResourceManager.GetString("ErrorReportSent", resourceCulture);
+            }
+        }
+        
+        public static string MessageBackup
+        {
+            get
+            {
+                return ResourceManager.GetString("MessageBackup", resourceCulture);
+            }
+        }
+        
+        public static string MessageBackupDatabase
+        {
+            get
+            {
+                return ResourceManager.GetString("MessageBackupDatabase", resourceCulture);
+            }
+        }
+        
+        public static string MessageGatheredFilesCountForSmarScannerBackup
+        {
+            get
+            {
+                return ResourceManager.GetString("MessageGatheredFilesCountForSmarScannerBackup", resourceCulture);
+            }
+        }
+        
+        public static string MessageReportSent
+        {
+            get
+            {
+                return ResourceManager.GetString("MessageReportSent", resourceCulture);
+            }
+        }
+        
+        public static string MessageReuploading
+        {
+            get
+            {
+                return ResourceManager.GetString("MessageReuploading", resourceCulture);
+            }
+        }
+        
+        public static string MessageScanning
+        {
+            get
+            {
+                return ResourceManager.GetString("MessageScanning", resourceCulture);
+            }
+        }
+        
+        public static string MessageStartPurgingOldVersions
+        {
+            get
+            {
+                return ResourceManager.GetString("MessageStartPurgingOldVersions", resourceCulture);
+            }
+        }
+        
+        public static string MessageStartingSmarScannerBackup
+        {
+            get
+            {
+                return ResourceManager.GetString("MessageStartingSmarScannerBackup", resourceCulture);
+            }
+        }
+        
+        public static string ProtectionCommittedForFile
+        {
+            get
+            {
+                return ResourceManager.GetString("ProtectionCommittedForFile", resourceCulture);
+            }
+        }
     }
 }

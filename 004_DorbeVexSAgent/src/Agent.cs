@@ -210,27 +210,27 @@ namespace DorbeVex.SAgent
                 SendMessageAndLog(String.Format(Resources.BackupRequestCreated, backupRequest.BackupType, backupRequest.Credentials.Name));
                 // Only the first caller while the agent is idle becomes the processing thread.
                 // Later callers just enqueue and return at once.
-                if (_agentStatus == AgentStatus.Busy)
+                if (_agentStatus == AgentStatus.Running)
                 {
                     //previous backup is running
                     return;
                 }
-                SetAgentStatus(AgentStatus.Busy);
+                SetAgentStatus(AgentStatus.Running);
             }
 
             try
             {
                 // The loop is the only consumer of the queue. The request is peeked under the lock
                 // and dequeued only after it has been processed, so a concurrent enqueue sees a
-                // non-empty queue and a Busy status and leaves the work to this thread.
+                // non-empty queue and a Running status and leaves the work to this thread.
                 do
                 {
                     BackupRequest request;
                     lock (_syncRoot)
                     {
                         // A cancel stops the loop with requests still queued. Those requests stay
-                        // in the queue for the next call that finds the agent not Busy.
-                        if (_backupRequests.Count == 0 || _agentStatus == AgentStatus.Canceling)
+                        // in the queue for the next call that finds the agent not Running.
+                        if (_backupRequests.Count == 0 || _agentStatus == AgentStatus.Cancel)
                         {
                             return;
                         }
@@ -308,9 +308,9 @@ namespace DorbeVex.SAgent
             }
             finally
             {
-                // The status is reset to NotRunning whichever way the loop exits, including on an
+                // The status is reset to Idle whichever way the loop exits, including on an
                 // exception, so the next enqueue starts processing again.
-                SetAgentStatus(AgentStatus.NotRunning);
+                SetAgentStatus(AgentStatus.Idle);
             }
         }
 
@@ -318,11 +318,11 @@ namespace DorbeVex.SAgent
         {
             lock (_syncRoot)
             {
-                // A cancel is allowed from Busy or Paused. Setting the stop event releases any
-                // thread blocked on a pause so that it can see the Canceling status and stop.
-                if (_agentStatus == AgentStatus.Busy || _agentStatus == AgentStatus.Paused)
+                // A cancel is allowed from Running or Paused. Setting the stop event releases any
+                // thread blocked on a pause so that it can see the Cancel status and stop.
+                if (_agentStatus == AgentStatus.Running || _agentStatus == AgentStatus.Paused)
                 {
-                    SetAgentStatus(AgentStatus.Canceling);
+                    SetAgentStatus(AgentStatus.Cancel);
                     _stopEvent.Set();
 
                     if (cloud != null)
@@ -339,7 +339,7 @@ namespace DorbeVex.SAgent
             {
                 if (_agentStatus == AgentStatus.Paused)
                 {
-                    SetAgentStatus(AgentStatus.Busy);
+                    SetAgentStatus(AgentStatus.Running);
                     _stopEvent.Set();
 
                     if (cloud != null)
@@ -354,9 +354,9 @@ namespace DorbeVex.SAgent
         {
             lock (_syncRoot)
             {
-                // Pausing is only valid from Busy. Resetting the event makes the upload loops
+                // Pausing is only valid from Running. Resetting the event makes the upload loops
                 // block at their next WaitOne.
-                if (_agentStatus == AgentStatus.Busy)
+                if (_agentStatus == AgentStatus.Running)
                 {
                     SetAgentStatus(AgentStatus.Paused);
                     _stopEvent.Reset();
@@ -392,8 +392,8 @@ namespace DorbeVex.SAgent
 
         private void OnBackupRequestTimeIsCome(Credentials credentials, BackupType backupType)
         {
-            SendMessageAndLog("Backup timer event for {Account}[{Action}].", MessageType.Information);
-            SendMessageAndLog(String.Format("Backup request time [{0}, {1}] was come.", backupType, credentials.Name), MessageType.Information);
+            SendMessageAndLog("Backup timer event for {Account}[{Action}].", MessageType.Info);
+            SendMessageAndLog(String.Format("Backup request time [{0}, {1}] was come.", backupType, credentials.Name), MessageType.Info);
             // This only sets a flag. The next package upload sees the flag and cancels the backup.
             _passBackupRequest = true;
         }
@@ -423,7 +423,7 @@ namespace DorbeVex.SAgent
                 cloud.ResourceProvider.Cleanup();
                 // The cancel and failure reports are sent only when a cloud was created, meaning
                 // the run got past authentication into an upload phase.
-                if (_agentStatus == AgentStatus.Canceling)
+                if (_agentStatus == AgentStatus.Cancel)
                 {
                     SendMessageAndLog(Resources.BackupCanceled, MessageType.Warning);
                     results.Canceled = true;
@@ -433,14 +433,14 @@ namespace DorbeVex.SAgent
                     SendMessageAndLog(Resources.BackupFailed, MessageType.Error);
                 }
             }
-            // A Cancelled event is sent only for the Canceling status. A failed run is still
-            // reported as Completed.
-            cm.SendEvent(_agentStatus == AgentStatus.Canceling ? EventType.Cancelled : EventType.Completed);
+            // A CanceledBackup event is sent only for the Cancel status. A failed run is still
+            // reported as FinishBackup.
+            cm.SendEvent(_agentStatus == AgentStatus.Cancel ? EventType.CanceledBackup : EventType.FinishBackup);
 
             Log.Info(results.UnchangedFilesString);
-            SendMessageAndLog(results.UnchangedFilesString, MessageType.Information);
+            SendMessageAndLog(results.UnchangedFilesString, MessageType.Info);
             Log.Info(results.UploadedFilesString);
-            SendMessageAndLog(results.UploadedFilesString, MessageType.Information);
+            SendMessageAndLog(results.UploadedFilesString, MessageType.Info);
 
             if (results.ErrorFilesCount > 0)
             {
@@ -452,7 +452,7 @@ namespace DorbeVex.SAgent
             {
                 if (EmailReportSender.Send(results, backupType))
                 {
-                    SendMessageAndLog(String.Format(Resources.MessageReportSent, account.EmailAddressToSendReportsTo), MessageType.Information);
+                    SendMessageAndLog(String.Format(Resources.MessageReportSent, account.EmailAddressToSendReportsTo), MessageType.Info);
                 }
                 else
                 {
@@ -468,13 +468,13 @@ namespace DorbeVex.SAgent
             // reported but do not end the loop.
             while (account == null)
             {
-                if (_agentStatus == AgentStatus.Canceling)
+                if (_agentStatus == AgentStatus.Cancel)
                 {
                     return null;
                 }
                 try
                 {
-                    SendMessageAndLog(String.Format(Resources.AuthenticateUser, c.Name), MessageType.Information);
+                    SendMessageAndLog(String.Format(Resources.AuthenticateUser, c.Name), MessageType.Info);
                     account = _accountService.Authenticate(new UserCredentials(c.Name, c.Pwd));
                 }
                 catch (AuthException ex)
@@ -488,7 +488,7 @@ namespace DorbeVex.SAgent
                     SendMessageAndLog(ex is EndpointNotFoundException ? Resources.EndPointNotFound : ex.Message, MessageType.Error);
                 }
 
-                if (_agentStatus == AgentStatus.Canceling)
+                if (_agentStatus == AgentStatus.Cancel)
                 {
                     return null;
                 }
@@ -575,13 +575,13 @@ namespace DorbeVex.SAgent
                     // disposes the manager.
                     cloud = new ExchangeCloud(acc, accumulator, serverBackupManager);
                     // cancel the process if user is canceling the backup
-                    if (_agentStatus == AgentStatus.Canceling)
+                    if (_agentStatus == AgentStatus.Cancel)
                     {
                         break;
                     }
                     string msg = String.Format(Resources.MessageBackupDatabase, serverBackupManager.IsFullBackup ? Resources.BackupModeFull : Resources.BackupModeIncremental, db.Name);
-                    SendMessageAndLog(msg, MessageType.Information);
-                    centralManagementCommunicator.SendEvent(EventType.Started);
+                    SendMessageAndLog(msg, MessageType.Info);
+                    centralManagementCommunicator.SendEvent(EventType.StartBackup);
                     if (Log.IsInfoEnabled)
                     {
                         Log.Info(msg);
@@ -596,7 +596,7 @@ namespace DorbeVex.SAgent
 
                     // All() stops at the first file whose upload fails. The backup date is
                     // recorded only when every file uploaded and the run was not canceled.
-                    if (emailFiles.All(backupsetFile => AssemblePackageAndUpload(new List<DataUnit> {backupsetFile})) && _agentStatus != AgentStatus.Canceling)
+                    if (emailFiles.All(backupsetFile => AssemblePackageAndUpload(new List<DataUnit> {backupsetFile})) && _agentStatus != AgentStatus.Cancel)
                     {
                         //Save DB date
                         serverBackupManager.SetBackupSucceeded();
@@ -761,7 +761,7 @@ namespace DorbeVex.SAgent
                 return;
             }
 
-            SendMessageAndLog(Resources.MessageReuploading, MessageType.Information);
+            SendMessageAndLog(Resources.MessageReuploading, MessageType.Info);
             // Progress is muted while the reupload queue is processed and turned back on before
             // the main backup.
             _progressSubscriber.Enable(false);
@@ -779,7 +779,7 @@ namespace DorbeVex.SAgent
                     // cancel issued during creation is still honoured.
                     cloud = new Cloud(acc, new ResultsAccumulator(acc), true);
                     cloud.BatcherController = _batcherController;
-                    if (_agentStatus == AgentStatus.Canceling)
+                    if (_agentStatus == AgentStatus.Cancel)
                     {
                         return;
                     }
@@ -792,7 +792,7 @@ namespace DorbeVex.SAgent
 
             _progressSubscriber.Enable(true);
 
-            SendMessageAndLog(Resources.MessageBackup, MessageType.Information);
+            SendMessageAndLog(Resources.MessageBackup, MessageType.Info);
             SelfHealing selfHealing = new SelfHealing(acc);
             if (!selfHealing.IsHealed)
             {
@@ -803,7 +803,7 @@ namespace DorbeVex.SAgent
             {
                 cloud = new Cloud(acc, accumulator, false);
                 cloud.BatcherController = _batcherController;
-                if (_agentStatus == AgentStatus.Canceling)
+                if (_agentStatus == AgentStatus.Cancel)
                 {
                     return;
                 }
@@ -811,7 +811,7 @@ namespace DorbeVex.SAgent
 
             _stopEvent.WaitOne();
 
-            cm.SendEvent(EventType.Started); // Added cause of Time Needed field
+            cm.SendEvent(EventType.StartBackup); // Added cause of Time Needed field
 
             ApplyRemotePolicyIfRequired(acc);
 
@@ -837,7 +837,7 @@ namespace DorbeVex.SAgent
                 List<DataUnit> filesMarkedToPurge = dataunitslist.Where(du => du.BackupOption.Has(BackupOption.PurgeOldVersions) && du.Exists() && du.CanAccess()).ToList();
                 if (filesMarkedToPurge.Count > 0)
                 {
-                    SendMessageAndLog(Resources.MessageStartPurgingOldVersions, MessageType.Information);
+                    SendMessageAndLog(Resources.MessageStartPurgingOldVersions, MessageType.Info);
 
                     filesWithException = filesMarkedToPurge.Count;
 
@@ -958,8 +958,8 @@ namespace DorbeVex.SAgent
                 return;
             }
 
-            SendMessageAndLog(Resources.MessageScanning, MessageType.Information);
-            if (_agentStatus == AgentStatus.Canceling)
+            SendMessageAndLog(Resources.MessageScanning, MessageType.Info);
+            if (_agentStatus == AgentStatus.Cancel)
             {
                 return;
             }
@@ -969,7 +969,7 @@ namespace DorbeVex.SAgent
             // Polling every 500 ms, the loop returns at once on cancel without stopping the scan.
             do
             {
-                if (_agentStatus == AgentStatus.Canceling)
+                if (_agentStatus == AgentStatus.Cancel)
                 {
                     return;
                 }
@@ -989,12 +989,12 @@ namespace DorbeVex.SAgent
             }
 
             long filesCount = scanner.SmartScannerSettings.SmartScannerFilesCount;
-            SendMessageAndLog(String.Format(Resources.MessageGatheredFilesCountForSmarScannerBackup, filesCount), MessageType.Information);
+            SendMessageAndLog(String.Format(Resources.MessageGatheredFilesCountForSmarScannerBackup, filesCount), MessageType.Info);
             if (filesCount > 0)
             {
                 String msg = String.Format(Resources.MessageStartingSmarScannerBackup, filesCount);
                 Log.Info(msg);
-                SendMessageAndLog(msg, MessageType.Information);
+                SendMessageAndLog(msg, MessageType.Info);
                 _stopEvent.WaitOne();
                 
                 UploadBackupsetFiles(new SmartScannerFilter(acc.Login), scanner.SmartScannerSettings.ScannedFiles);
@@ -1126,7 +1126,7 @@ namespace DorbeVex.SAgent
                     _stopEvent.WaitOne();
                     do
                     {
-                        if (_batcherController.Failed || _agentStatus == AgentStatus.Canceling)
+                        if (_batcherController.Failed || _agentStatus == AgentStatus.Cancel)
                         {
                             break;
                         }
@@ -1134,7 +1134,7 @@ namespace DorbeVex.SAgent
                         {
                             if (file.Exists() && backupsetFilter.IsSupportedFileForBackup(file.DotExtension))
                             {
-                                if (_batcherController.Failed || _agentStatus == AgentStatus.Canceling)
+                                if (_batcherController.Failed || _agentStatus == AgentStatus.Cancel)
                                 {
                                     break;
                                 }
@@ -1167,7 +1167,7 @@ namespace DorbeVex.SAgent
                         Log.Error("{ErrorCount} errors occurred backing up {Unit}.", errorCount, unit.WeakPath);
                     }
 
-                    if (_batcherController.Failed || _agentStatus == AgentStatus.Canceling)
+                    if (_batcherController.Failed || _agentStatus == AgentStatus.Cancel)
                     {
                         break;
                     }
@@ -1179,7 +1179,7 @@ namespace DorbeVex.SAgent
                 {
                     break;
                 }
-                if (_agentStatus == AgentStatus.Canceling)
+                if (_agentStatus == AgentStatus.Cancel)
                 {
                     return;
                 }
@@ -1221,7 +1221,7 @@ namespace DorbeVex.SAgent
             }
         }
 
-        private void SendMessageAndLog(String message, MessageType type = MessageType.Information)
+        private void SendMessageAndLog(String message, MessageType type = MessageType.Info)
         {
             OnAgentStatusChanged(agentMonitor => agentMonitor.Notify(type, message));
         }
@@ -1296,7 +1296,7 @@ namespace DorbeVex.SAgent
                 }
             }
 
-            public void Notify(String message, MessageType type = MessageType.Information)
+            public void Notify(String message, MessageType type = MessageType.Info)
             {
                 if (IsEnabled())
                 {

@@ -11,7 +11,6 @@ using DorbeVex.Client.Library;
 using DorbeVex.Client.Library.Core;
 using DorbeVex.Client.Library.Core.Backup;
 using DorbeVex.Client.Library.Core.User;
-using DorbeVex.Client.Library.WS;
 using DorbeVex.Common;
 using DorbeVex.Common.DB;
 using DorbeVex.Common.Logging;

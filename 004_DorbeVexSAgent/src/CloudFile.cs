@@ -435,7 +435,7 @@ namespace DorbeVex.SAgent
                 if (!webConnection.IsEstablished())
                 {
                     progress.Progress(Baseline, Resources.WaitingForInternetConnection, -1, -1);
-                    progress.Notify(Resources.WaitingForInternetConnection, MessageType.Information);
+                    progress.Notify(Resources.WaitingForInternetConnection, MessageType.Info);
                     webConnection.Establish();
                     new Net().ReConnectNetworkDrives();
                 }
@@ -533,7 +533,7 @@ namespace DorbeVex.SAgent
         /// <returns></returns>
         protected virtual string GetActualFilePath()
         {
-            return Path.GetDirectoryName(target.WeakPath);
+            return System.IO.Path.GetDirectoryName(target.WeakPath);
         }
 
         sealed class SynchronzationStream : Stream

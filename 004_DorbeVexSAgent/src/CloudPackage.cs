@@ -131,6 +131,15 @@ namespace DorbeVex.SAgent
       this.isUploadLocationChanged = value;
     }
 
+    /// <summary>
+    /// True once the stream has found the upload location changed and drops what is written,
+    /// so writing the current file is pointless until the upload restarts.
+    /// </summary>
+    internal bool HandledError()
+    {
+      return this.IsUploadLocationChanged();
+    }
+
     WebRequest IPing.PingRequest()
     {
       return CreateWebRequest();
@@ -350,7 +359,7 @@ namespace DorbeVex.SAgent
 
         try
         {
-          current.Commit(progress);
+          current.AddCloudFileToServer(progress);
         }
         catch (CloudException cloudException)
         {
@@ -373,7 +382,7 @@ namespace DorbeVex.SAgent
             progress.Notify(Resources.WaitingForInternetConnection, MessageType.Error);
             cloudConnection.Establish();
             progress.Notify(Resources.InternetConnectionEstablished, MessageType.Info);
-            current.Commit(progress);
+            current.AddCloudFileToServer(progress);
           }
         }
       }
@@ -445,7 +454,7 @@ namespace DorbeVex.SAgent
 
     private HttpWebRequest CreateUploadAsPackageRequest()
     {
-      CloudUnitMetadata meta = this.HasMoreThanOneFile ? this.cloudPackageMeta : this.currentCloudFile.Metadata;
+      CloudUnitMetadata meta = this.HasMoreThanOneFile ? this.cloudPackageMeta : this.currentCloudFile.GetCloudUnitMetadata();
 
       HttpWebRequest request = this.CreateWebRequest();
       request.Proxy = InternetSettings.Instance.WebProxy();
@@ -473,7 +482,7 @@ namespace DorbeVex.SAgent
         throw new ArgumentException("Stream write can not occur from negative length");
       }
 
-      CloudUnitMetadata meta = this.HasMoreThanOneFile ? this.cloudPackageMeta : this.currentCloudFile.Metadata;
+      CloudUnitMetadata meta = this.HasMoreThanOneFile ? this.cloudPackageMeta : this.currentCloudFile.GetCloudUnitMetadata();
 
       HttpWebRequest request = this.CreateWebRequest();
       request.Method = "POST";
@@ -573,7 +582,7 @@ namespace DorbeVex.SAgent
 
       if (this.HasMoreThanOneFile)
       {
-        string target = (!string.IsNullOrEmpty(this.parent.Path) && !string.IsNullOrEmpty(this.CurrentName)) ? Path.Combine(this.parent.Path, this.CurrentName) : this.Path;
+        string target = (!string.IsNullOrEmpty(this.parent.Path) && !string.IsNullOrEmpty(this.CurrentName)) ? System.IO.Path.Combine(this.parent.Path, this.CurrentName) : this.Path;
         this.DeleteFromServer(target);
       }
 

@@ -67,17 +67,17 @@ namespace DorbeVex.SAgent
 
         private static string GetBackupType(BackupType backupType)
         {
-            // Later checks override earlier ones, so the precedence is ServerBackup, then
-            // CloudBckp, then VSS, then File.
-            var type = BackupType.File;
+            // Later checks override earlier ones, so the precedence is Exchange, then
+            // CloudBckp, then VSS, then Online.
+            var type = BackupType.Online;
             if (backupType.Has(BackupType.VSS))
                 type = BackupType.VSS;
             if (backupType.Has(BackupType.CloudBckp))
                 type = BackupType.CloudBckp;
-            if (backupType.Has(BackupType.ServerBackup))
-                type = BackupType.ServerBackup;
+            if (backupType.Has(BackupType.Exchange))
+                type = BackupType.Exchange;
 
-            var presenter = type == BackupType.File ? "Normal" : Enum.GetName(typeof (BackupType), type);
+            var presenter = type == BackupType.Online ? "Normal" : Enum.GetName(typeof (BackupType), type);
 
             // Every report is labelled as scheduled, whatever flags were passed in.
             return string.Format("{0} (Scheduled)", presenter);

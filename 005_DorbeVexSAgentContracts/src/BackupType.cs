@@ -24,6 +24,16 @@ namespace DorbeVex.SAgent.Contracts
         [EnumMember]
         LiveProtect = 8,	//Indicates that a VM is being backed up using LiveProtect
         [EnumMember]
-        Scheduled = 16		//Indicates that this backup is being initiated by ManagedAgentWPF, which in turn indicates that it was initiated by a scheduled backup job
+        Scheduled = 16,		//Indicates that this backup is being initiated by ManagedAgentWPF, which in turn indicates that it was initiated by a scheduled backup job
+        [EnumMember]
+        AllDisk = 32,		//Backs up the backup set on all drives
+        [EnumMember]
+        SystemState = 64,	//Backs up the system state instead of the backup set
+        [EnumMember]
+        Smart = 128,		//The smart scanner's files are part of this backup
+        [EnumMember]
+        VSS = 256,			//Reported as a VSS backup
+        [EnumMember]
+        CloudBckp = 512		//Reported as a cloud backup
     }
 }

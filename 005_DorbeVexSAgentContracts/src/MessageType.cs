@@ -16,6 +16,8 @@ namespace DorbeVex.SAgent.Contracts
         [EnumMember]
         Notify,			// used for online notifications of volume uploads and completions
         [EnumMember]
-        Error				// used for critical issues
+        Error,				// used for critical issues
+        [EnumMember]
+        Status				// used for changes of the agent's state, such as waiting for the connection
     }
 }

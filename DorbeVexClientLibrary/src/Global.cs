@@ -37,8 +37,18 @@ namespace DorbeVex.Client.Library
         {
             string root = typeof(T).Namespace.StartsWith("VALSAFEN.Contracts.CentralManagement")
                 ? ApplicationSettings.UrlCentralManagement
+                : typeof(T).Namespace.StartsWith("VALSAFEN.Contracts.BackupServer")
+                ? ApplicationSettings.UrlBackupServer
                 : ApplicationSettings.UrlInfiniscale;
             return root + "/" + typeof(T).Name;
+        }
+
+        /// <summary>
+        /// The backup server's HTTP address that files are uploaded to.
+        /// </summary>
+        public static string UploadUrl
+        {
+            get { return ApplicationSettings.UrlUpload; }
         }
     }
 

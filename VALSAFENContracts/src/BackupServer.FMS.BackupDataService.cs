@@ -38,6 +38,7 @@ namespace VALSAFEN.Contracts.BackupServer.FMS.BackupDataService
     [DataContract]
     public enum GetReuploadFilesResultEnum
     {
-        [EnumMember] Ok = 0
+        [EnumMember] Ok = 0,
+        [EnumMember] AuthenticationFailed = 1
     }
 }

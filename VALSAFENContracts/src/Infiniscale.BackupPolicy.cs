@@ -6,7 +6,8 @@ namespace VALSAFEN.Contracts.Infiniscale.BackupPolicy
     [DataContract]
     public enum GetBackupPolicyResult
     {
-        [EnumMember] Ok = 0
+        [EnumMember] Ok = 0,
+        [EnumMember] AuthenticationFailed = 1
     }
 
     [DataContract]

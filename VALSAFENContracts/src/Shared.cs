@@ -9,13 +9,18 @@ namespace VALSAFEN.Contracts.Shared
     public enum ReturnCode
     {
         [EnumMember] Success = 0,
-        [EnumMember] StorageQuotaLimited = 1
+        [EnumMember] StorageQuotaLimited = 1,
+        [EnumMember] AuthenticationFailed = 2,
+        [EnumMember] FileNotFound = 3
     }
 
     [DataContract]
     public enum ResultCode
     {
-        [EnumMember] Success = 0
+        [EnumMember] Success = 0,
+        [EnumMember] AuthenticationFailed = 1,
+        [EnumMember] FileNotFound = 2,
+        [EnumMember] SizeMismatch = 3
     }
 
     public static class ResultCodeExtensions

@@ -34,14 +34,14 @@ namespace DorbeVex.SAgent.CM
         /// </summary>
         static CM.EventBackupType GetEventBackupType(BackupType backupType)
         {
-            if (backupType.Has(BackupType.ServerBackup))
+            if (backupType.Has(BackupType.Exchange))
                 return CM.EventBackupType.ServerBackup;
 
             if (backupType.Has(BackupType.VSS))
                 return CM.EventBackupType.VssBackup;
             else if (backupType.Has(BackupType.CloudBckp))
                 return CM.EventBackupType.CloudBackup;
-            else if (backupType.Has(BackupType.File))
+            else if (backupType.Has(BackupType.Online))
                 return CM.EventBackupType.FileBackup;
 
             // An unrecognised combination is logged and still reported as a file backup, so events
@@ -59,7 +59,7 @@ namespace DorbeVex.SAgent.CM
             Guard.AgainstNull(accumulator, "accumulator");
 
             backupResults = accumulator;
-            isScheduledBackup = backupType.Has(BackupType.Schedule);
+            isScheduledBackup = backupType.Has(BackupType.Scheduled);
             eventBackupType = GetEventBackupType(backupType);
             eventsQueue = new Queue<CM.Event>();
             backupIdentifier = Guid.NewGuid().ToString();

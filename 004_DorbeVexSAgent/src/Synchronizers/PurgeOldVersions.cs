@@ -133,7 +133,7 @@ namespace DorbeVex.SAgent.Synchronizers
             {
               // Keys are made relative by trimming the leading separator, so they line up with
               // RelativePathTo keys in the recovery tree.
-              var relativePath = terminalPath.TrimStart(Path.SeparatorChar);
+              var relativePath = terminalPath.TrimStart(System.IO.Path.DirectorySeparatorChar);
 
               if (!backupsetTree.ContainsKey(relativePath))
                 backupsetTree.Add(relativePath, terminal);

@@ -1,0 +1,16 @@
+using DorbeVex.Client.Library.Core.Backup;
+using DorbeVex.Client.Library.Core.User;
+
+namespace DorbeVex.SAgent.ServerBackup
+{
+    /// <summary>
+    /// A file of an Exchange database in an <see cref="ExchangeCloudPackage"/>.
+    /// </summary>
+    public class ExchangeCloudFile : CloudFile
+    {
+        public ExchangeCloudFile(CloudPackage parentPackage, Account account, BackupsetFile target)
+            : base(parentPackage, account, target)
+        {
+        }
+    }
+}

@@ -383,12 +383,34 @@ namespace DorbeVex.Common
 			}
 		}
 
+		public static string UrlBackupServer
+		{
+			get { return GetUrl(@"BackupServerUrl"); }
+		}
+
+		public static string UrlUpload
+		{
+			get { return GetUrl(@"UploadUrl"); }
+		}
+
 		/// <summary>
-		/// The backup agent's service address, read by the agent's host and by its clients.
+		/// The address at which the backup agent serves its monitors.
 		/// </summary>
 		public static string UrlAgent
 		{
-			get { return GetString(@"AgentUrl"); }
+			get { return GetUrl(@"AgentUrl"); }
+		}
+
+		private static string GetUrl(string key)
+		{
+			var url = GetString(key);
+
+			if (string.IsNullOrEmpty(url))
+			{
+				throw new ConfigurationErrorsException(string.Format(MessageConstants.SettingsMissing, key));
+			}
+
+			return url.Trim().TrimEnd('/');
 		}
 
 		public static string TimeFormat

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.ServiceModel;
 using DorbeVex.Client.Library.Core.TaskSheduler;
@@ -5,6 +6,7 @@ using DorbeVex.Common;
 using DorbeVex.Common.Logging;
 using DorbeVex.Integration.Scheduler;
 using DorbeVex.SAgent.Contracts;
+using VALSAFEN.Contracts.Infiniscale.BackupPolicy;
 
 namespace DorbeVex.Client.Library.TaskSheduler
 {
@@ -41,6 +43,16 @@ namespace DorbeVex.Client.Library.TaskSheduler
                 task.Save();
                 return task;
             }
+        }
+
+        public static string GetExchangeTaskName(string login)
+        {
+            throw new NotSupportedException("The Exchange backup schedule is not available yet.");
+        }
+
+        public static void RefreshOnlineBackupTask(string login, AccountBackupPolicyInfo policy, WindowsCredentials credentials)
+        {
+            throw new NotSupportedException("The remote backup policy is not available yet.");
         }
 
         /// <summary>

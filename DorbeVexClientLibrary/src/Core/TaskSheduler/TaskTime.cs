@@ -22,6 +22,26 @@ namespace DorbeVex.Client.Library.Core.TaskSheduler
 
         internal abstract Trigger CreateTrigger();
 
+        /// <summary>
+        /// The task time of a scheduler trigger, with the end time from the task's parameters;
+        /// null for a kind of trigger that no task time makes.
+        /// </summary>
+        public static TaskTimeBase CreateTaskTime(Trigger trigger, string parameters)
+        {
+            DateTime endTime = ApplicationSettings.GetEndTimeFromString(parameters);
+            switch (trigger.Kind)
+            {
+                case TriggerKind.Daily:
+                    return new TaskTimeDaily(trigger.Start, ApplicationSettings.TimeFormat, endTime);
+                case TriggerKind.Hourly:
+                    return new TaskTimeHourly(trigger.Interval);
+                case TriggerKind.MonthlyDow:
+                    return new TaskTimeMonthlyDow(trigger.Start, trigger.DayOfWeek, endTime);
+                default:
+                    return null;
+            }
+        }
+
         internal string Parameters
         {
             get
@@ -58,6 +78,36 @@ namespace DorbeVex.Client.Library.Core.TaskSheduler
         internal override Trigger CreateTrigger()
         {
             return new Trigger { Kind = TriggerKind.Hourly, Start = StartTime, Interval = hours };
+        }
+    }
+
+    /// <summary>
+    /// Once a month, on the first given day of the week at the start time.
+    /// </summary>
+    public class TaskTimeMonthlyDow : TaskTimeBase
+    {
+        public TaskTimeMonthlyDow(DateTime startTime, DayOfWeek dayOfWeek, DateTime endTime)
+            : base(startTime, endTime)
+        {
+            DayOfWeek = dayOfWeek;
+        }
+
+        public DayOfWeek DayOfWeek { get; private set; }
+
+        internal override Trigger CreateTrigger()
+        {
+            return new Trigger { Kind = TriggerKind.MonthlyDow, Start = StartTime, Interval = 1, DayOfWeek = DayOfWeek };
+        }
+    }
+
+    public static class TaskTimeWeekly
+    {
+        /// <summary>
+        /// The day's number counted from Sunday as 1 to Saturday as 7.
+        /// </summary>
+        public static int GetOneDayNumber(DayOfWeek day)
+        {
+            return (int)day + 1;
         }
     }
 }

@@ -50,7 +50,7 @@ namespace DorbeVex.SAgent
         private readonly BatcherController _batcherController = new BatcherController(256 * 1024, 8 * 1024 * 1024, 512 * 1024);
         private readonly AgentProgressSubscriber _progressSubscriber;
         private readonly object _syncRoot = new object();
-        private readonly List<IAgentMonitor> _syncedMonitors = new List<IAgentMonitor>();
+        private readonly MonitorList _syncedMonitors = new MonitorList();
         /// <summary>
         /// Starts signalled. Reset means paused: every WaitOne on this event blocks until Resume or
         /// Cancel sets it again.

@@ -218,9 +218,9 @@ namespace DorbeVex.SAgent
             using (IDbCommand command = connection.CreateCommand())
             {
                 command.CommandText = BackupsetFile.GetTimeStampQuery;
-                command.Prepare();
 
                 connection.Open();
+                command.Prepare();
                 {
                     foreach (BackupsetFile file in backupsetFiles)
                     {

@@ -8,14 +8,21 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading;
+using System.Threading.Tasks;
 using DorbeVex.Client.Library;
+using VALSAFEN.Contracts.BackupServer.FMS.BackupDataService;
+using VALSAFEN.Contracts.BackupServer.FMS.ProtectService;
+using VALSAFEN.Contracts.BackupServer.RDSS;
+using VALSAFEN.Contracts.CentralManagement.ServiceContracts;
 using VALSAFEN.Contracts.Infiniscale.UserAccount;
+using VALSAFEN.Contracts.Infiniscale.WebAPI.ClientService;
 
 namespace DorbeVex.Stubs
 {
     public sealed class BackupServer : IDisposable
     {
         private readonly List<ServiceHost> hosts = new List<ServiceHost>();
+        private UploadService upload;
 
         public BackupServer(string folder)
         {
@@ -30,9 +37,25 @@ namespace DorbeVex.Stubs
         /// </summary>
         public void Start()
         {
+            // Mono's WCF keeps pool threads waiting in every host, and once all its threads are
+            // busy Mono's pool adds one only every second or so. A higher minimum, that the pool
+            // takes up when short work items finish while threads are still free, saves the
+            // process those waits.
+            ThreadPool.SetMinThreads(64, 64);
+            for (int round = 0; round < 20; round++)
+                Task.WaitAll(Enumerable.Range(0, 50).Select(i => Task.Run(() => Thread.Sleep(1))).ToArray());
             OnOwnThread(() =>
             {
                 Host<IUserAccountService>(new UserAccountService(Store));
+                Host<IParamlist>(new ParamlistService(Store));
+                Host<IProtectService>(new ProtectService(Store));
+                Host<IBulkWebMethods>(new BulkWebMethods(Store));
+                Host<IProtectSvc>(new ProtectSvc(Store));
+                Host<IBackupDataService>(new BackupDataService(Store));
+                Host<ICentralManagementService>(new CentralManagementService(Store));
+                Host<IEmailUtilities>(new EmailUtilities(Store));
+                Host<IClientService>(new ClientService(Store));
+                upload = new UploadService(Store, WS.UploadUrl);
             });
         }
 
@@ -58,6 +81,7 @@ namespace DorbeVex.Stubs
         {
             OnOwnThread(() => hosts.ForEach(host => host.Close()));
             hosts.Clear();
+            upload.Dispose();
         }
 
         public static void Main(string[] args)
@@ -136,6 +160,15 @@ namespace DorbeVex.Stubs
             else if (account.Expires < DateTime.Today)
                 error = string.Format(CultureInfo.InvariantCulture, "The account expired on {0:yyyy-MM-dd}.", account.Expires);
             return error == null ? account : null;
+        }
+
+        public bool HasToken(string login, string token)
+        {
+            lock (tokens)
+            {
+                string known;
+                return login != null && tokens.TryGetValue(login, out known) && known == token;
+            }
         }
 
         public string TokenFor(string login)

@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.ServiceModel;
+using System.Text;
+using DorbeVex.Client.Library.Core.User;
+using DorbeVex.Client.Library.Repositories;
+using DorbeVex.Common;
+using DorbeVex.SAgent;
+using DorbeVex.SAgent.Contracts;
+using DorbeVex.Stubs;
+using Ionic.Zip;
+using Xunit;
+
+namespace DorbeVex.Tests.Backup
+{
+    public class AgentTests
+    {
+        [Fact]
+        public void BacksUpTheBackupSetAndThenWhatChanged()
+        {
+            using (var fixture = new AgentFixture())
+            {
+                string[] files = { fixture.File("a/one.txt", 3000), fixture.File("a/two.txt", 500), fixture.File("a/big.bin", 2 << 20), fixture.File("b/three.doc", 4000), fixture.File("single.txt", 1500) };
+                OnlineBackupRepository.Save(fixture.Login, new List<string> { files[4] }, new List<string> { Path.Combine(fixture.Folder, "a"), Path.Combine(fixture.Folder, "b") });
+                var agent = new Agent();
+                var monitor = new Monitor();
+                Assert.True(agent.Connect(monitor));
+
+                agent.EnqueueBackupRequest(fixture.Credentials, AgentFixture.OnlineBackup);
+                Assert.Equal(new[] { AgentStatus.Running, AgentStatus.Idle }, monitor.Statuses);
+                Assert.True(monitor.ProgressCount > 0);
+                Assert.True(monitor.Said("Info: 5 file(s) uploaded"));
+                List<StoredVersion> versions = fixture.Versions();
+                Assert.Equal(files.OrderBy(f => f), versions.Select(v => Path.Combine(v.Folder, v.Name)).OrderBy(f => f));
+                foreach (StoredVersion version in versions)
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(version.Folder, version.Name)), Decrypt(version.StoredPath, fixture.Login));
+                Assert.Empty(Directory.GetFiles(Path.Combine(fixture.Server.Folder, "storage"), "*.pkg.*", SearchOption.AllDirectories));
+                List<string[]> events = fixture.Events(2);
+                Assert.Equal(new[] { "StartBackup", "FinishBackup" }, events.Select(e => e[3]));
+                Assert.Equal(new[] { "5", "0", "5" }, new[] { events[1][7], events[1][11], events[1][13] });
+                Assert.Contains("Backed UP: 5", fixture.Mails().Single());
+
+                agent.EnqueueBackupRequest(fixture.Credentials, AgentFixture.OnlineBackup);
+                Assert.True(monitor.Said("Info: 5 file(s) unchanged"));
+                Assert.Equal(5, fixture.Versions().Count);
+                Assert.Equal("5", fixture.Events(4)[3][11]);
+
+                File.AppendAllText(files[0], "changed");
+                File.SetLastWriteTime(files[0], DateTime.Now.AddMinutes(1));
+                agent.EnqueueBackupRequest(fixture.Credentials, AgentFixture.OnlineBackup);
+                Assert.True(monitor.Said("Info: 4 file(s) unchanged"));
+                StoredVersion delta = fixture.Versions().Last();
+                Assert.Equal(files[0], Path.Combine(delta.Folder, delta.Name));
+                Assert.Equal(fixture.Versions().Single(v => v.Id < delta.Id && v.Name == delta.Name).Id, delta.BaselineId);
+            }
+        }
+
+        [Fact]
+        public void ServesItsMonitorsOverNetTcp()
+        {
+            using (ServiceHost host = Program.Host(new Agent()))
+            {
+                var monitor = new Monitor();
+                var other = new Monitor();
+                IAgent agent = Connect(monitor);
+                IAgent otherAgent = Connect(other);
+                Assert.False(otherAgent.Connect());
+                var expired = new Credentials { Name = "expired@example.com", Pwd = "pw" };
+
+                // The end time is moved one day on; still past, the request is dropped unrun.
+                agent.EnqueueBackupRequest(expired, AgentFixture.OnlineBackup, DateTime.Now.AddDays(-2));
+                monitor.UntilIdle(1);
+                Monitor.Until(() => other.Said("Info: Online, AllDisk, Smart backup of expired@example.com requested."));
+                Assert.Equal(AgentStatus.Idle, agent.GetStatus());
+                Assert.False(monitor.Said("Signing in"));
+
+                Assert.True(otherAgent.Disconnect());
+                Assert.False(otherAgent.Disconnect());
+                agent.EnqueueBackupRequest(expired, BackupType.Online, DateTime.Now.AddDays(-2));
+                monitor.UntilIdle(2);
+                Monitor.Until(() => monitor.Messages.Count == 2);
+                Assert.Single(other.Messages);
+            }
+        }
+
+        private static IAgent Connect(Monitor monitor)
+        {
+            var factory = new DuplexChannelFactory<IAgent>(new InstanceContext(monitor), new NetTcpBinding(SecurityMode.None), new EndpointAddress(ApplicationSettings.UrlAgent));
+            IAgent agent = factory.CreateChannel();
+            Assert.True(agent.Connect());
+            return agent;
+        }
+
+        /// <summary>
+        /// The file that a stored version holds: AES with the account's key, then a zip of one entry.
+        /// </summary>
+        private static byte[] Decrypt(string path, string login)
+        {
+            byte[] key = Encoding.UTF8.GetBytes(new Account(login, "pw", null).EncKey());
+            var zip = new MemoryStream();
+            using (var crypto = new CryptoStream(File.OpenRead(path), new RijndaelManaged().CreateDecryptor(SHA256.Create().ComputeHash(key), MD5.Create().ComputeHash(key)), CryptoStreamMode.Read))
+                crypto.CopyTo(zip);
+            zip.Position = 0;
+            var file = new MemoryStream();
+            using (ZipFile archive = ZipFile.Read(zip))
+                archive.Entries.Single().Extract(file);
+            return file.ToArray();
+        }
+    }
+}

@@ -282,7 +282,7 @@ namespace DorbeVex.Stubs
 
     /// <summary>
     /// Records an uploaded file as a protected version; a delta is recorded under the file of the
-    /// version it was built from.
+    /// version it was built from, and refused when that version is unknown.
     /// </summary>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
     public sealed class ProtectSvc : IProtectSvc
@@ -309,7 +309,9 @@ namespace DorbeVex.Stubs
                 List<StoredVersion> versions = store.Versions().ToList();
                 if (versions.Where(v => v.Login == account.Login).Sum(v => v.Size) + body.argLngFileSize > account.SpaceInBytes)
                     return Answer(ReturnCode.StorageQuotaLimited, "The account's space is used up.", 0);
-                StoredVersion baseline = versions.FirstOrDefault(v => body.argIntIsDelta == 1 && v.Id == body.argLngPkRef);
+                StoredVersion baseline = versions.FirstOrDefault(v => body.argIntIsDelta == 1 && v.Id == body.argLngPkRef && v.Login == account.Login);
+                if (body.argIntIsDelta == 1 && baseline == null)
+                    return Answer(ReturnCode.FileNotFound, "The version that the delta was built from is unknown.", 0);
                 var version = new StoredVersion
                 {
                     Id = versions.Count + 1, Login = account.Login, System = body.argStrSystemName,

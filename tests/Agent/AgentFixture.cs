@@ -76,6 +76,9 @@ namespace DorbeVex.Tests.Backup
                 Directory.Delete(Folder, true);
             foreach (string file in new[] { "S" + Login + ".db", "R" + Login + ".db", Login + "_Last_Self_Healing" })
                 System.IO.File.Delete(Path.Combine(ApplicationSettings.CommonApplicationDataFolder, file));
+            Config.Instance.Logins.Remove(Login);
+            Config.Instance.Save();
+            DorbeVex.Common.DB.DB.Config().ExecuteNonQuery("DELETE FROM Accounts WHERE Login = ?", Login);
             string cache = Path.Combine(ApplicationSettings.CacheFolderDefault, Login);
             if (Directory.Exists(cache))
                 Directory.Delete(cache, true);

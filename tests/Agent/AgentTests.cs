@@ -43,9 +43,12 @@ namespace DorbeVex.Tests.Backup
                 Assert.Equal(new[] { "5", "0", "5" }, new[] { events[1][7], events[1][11], events[1][13] });
                 Assert.Contains("Backed UP: 5", fixture.Mails().Single());
 
+                string reupload = Path.Combine(fixture.Server.Folder, "reupload.txt");
+                File.WriteAllText(reupload, fixture.Login + "|7|" + files[1] + Environment.NewLine);
                 agent.EnqueueBackupRequest(fixture.Credentials, AgentFixture.OnlineBackup);
                 Assert.True(monitor.Said("Info: 5 file(s) unchanged"));
-                Assert.Equal(5, fixture.Versions().Count);
+                Assert.Equal(new[] { 1, 1, 1, 1, 2 }, fixture.Versions().GroupBy(v => v.Name).Select(g => g.Count()).OrderBy(n => n));
+                Assert.Empty(File.ReadAllLines(reupload));
                 Assert.Equal("5", fixture.Events(4)[3][11]);
 
                 File.AppendAllText(files[0], "changed");

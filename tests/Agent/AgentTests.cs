@@ -5,6 +5,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.ServiceModel;
 using System.Text;
+using DorbeVex.Client.Library.Core;
 using DorbeVex.Client.Library.Core.User;
 using DorbeVex.Client.Library.Repositories;
 using DorbeVex.Common;
@@ -25,6 +26,7 @@ namespace DorbeVex.Tests.Backup
             {
                 string[] files = { fixture.File("a/one.txt", 3000), fixture.File("a/two.txt", 500), fixture.File("a/big.bin", 2 << 20), fixture.File("b/three.doc", 4000), fixture.File("single.txt", 1500) };
                 OnlineBackupRepository.Save(fixture.Login, new List<string> { files[4] }, new List<string> { Path.Combine(fixture.Folder, "a"), Path.Combine(fixture.Folder, "b") });
+                Assert.Equal(files.Sum(f => new FileInfo(f).Length), BackupsetRepository.BackupsetSize(fixture.Login, BackupOption.Everything));
                 var agent = new Agent();
                 var monitor = new Monitor();
                 Assert.True(agent.Connect(monitor));

@@ -22,7 +22,8 @@ namespace DorbeVex.Client.Library.Core
         ReuploadQueueJob = 16,
         Rehash = 32,
         NoCache = 64,
-        IgnoreQuota = 128
+        IgnoreQuota = 128,
+        Everything = AllDrive | StateOfSystem | SmartScanner
     }
 
     public static class BackupOptionExtensions

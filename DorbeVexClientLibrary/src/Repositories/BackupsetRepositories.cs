@@ -56,6 +56,14 @@ namespace DorbeVex.Client.Library.Repositories
                 })
                 .ToList();
         }
+
+        /// <summary>
+        /// The bytes in the files of the backup set saved with any of the option's flags.
+        /// </summary>
+        public static long BackupsetSize(string login, BackupOption option)
+        {
+            return new BackupsetRepository().LoadUnits(login, option).SelectMany(unit => unit.WalkOnTerminals()).Sum(file => file.Size);
+        }
     }
 
     public static class OnlineBackupRepository

@@ -65,7 +65,7 @@ namespace DorbeVex.Client.Library.TaskSheduler
             try
             {
                 IAgent agent = factory.CreateChannel();
-                agent.EnqueueBackupRequest(credentials, BackupType.Online);
+                agent.EnqueueBackupRequest(credentials, BackupType.Online | BackupType.AllDisk);
                 ((ICommunicationObject)agent).Close();
                 factory.Close();
             }

@@ -125,5 +125,19 @@ namespace DorbeVex.Client.Library.Repositories
                 .Select(row => new NetworkConnection(row.As<string>("NetworkName"), row.As<string>("User"), row.As<string>("Password")))
                 .ToList();
         }
+
+        /// <summary>
+        /// Whether credentials of the network location are saved for the account.
+        /// </summary>
+        public bool Contains(string networkName, string login)
+        {
+            return database.ExecuteScalar<long>("SELECT COUNT(*) FROM NetworkConnections WHERE Login = ? AND NetworkName = ? COLLATE NOCASE", login, networkName) > 0;
+        }
+
+        public void Save(NetworkConnection connection, string login)
+        {
+            database.ExecuteNonQuery("DELETE FROM NetworkConnections WHERE Login = ? AND NetworkName = ? COLLATE NOCASE", login, connection.NetworkName);
+            database.ExecuteNonQuery("INSERT INTO NetworkConnections (Login, NetworkName, User, Password) VALUES (?, ?, ?, ?)", login, connection.NetworkName, connection.User, connection.Password);
+        }
     }
 }

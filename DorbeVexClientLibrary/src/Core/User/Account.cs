@@ -46,6 +46,14 @@ namespace DorbeVex.Client.Library.Core.User
             get { return Info.SpaceInBytes; }
         }
 
+        /// <summary>
+        /// Whether that many bytes fit in the account's space.
+        /// </summary>
+        public bool IsAllowedToBackup(long size)
+        {
+            return size <= AccountSpaceInBytes;
+        }
+
         public string AuthenticationToken
         {
             get { return Info.AuthenticationToken; }

@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Net;
+using DorbeVex.Common.DB;
 
 namespace DorbeVex.Client.Library.Core.User
 {
@@ -7,11 +9,14 @@ namespace DorbeVex.Client.Library.Core.User
     /// </summary>
     public class InternetSettings
     {
-        private static readonly InternetSettings instance = new InternetSettings();
+        private static InternetSettings instance;
 
+        /// <summary>
+        /// The settings saved in the config database.
+        /// </summary>
         public static InternetSettings Instance
         {
-            get { return instance; }
+            get { return instance ?? (instance = Load()); }
         }
 
         public bool ProxyEnable { get; set; }
@@ -35,6 +40,32 @@ namespace DorbeVex.Client.Library.Core.User
             if (!string.IsNullOrEmpty(User))
                 proxy.Credentials = new NetworkCredential(User, Password);
             return proxy;
+        }
+
+        /// <summary>
+        /// Makes the proxy the process's default one, or no proxy at all when it is not enabled.
+        /// </summary>
+        public void ApplyProxy()
+        {
+            WebRequest.DefaultWebProxy = WebProxy();
+        }
+
+        public void Save()
+        {
+            IDatabase db = DB.Config();
+            foreach (var setting in new[] { new[] { "Proxy.Enable", ProxyEnable.ToString() }, new[] { "Proxy.Address", Address }, new[] { "Proxy.Port", Port.ToString(CultureInfo.InvariantCulture) }, new[] { "Proxy.User", User }, new[] { "Proxy.Password", Password } })
+                db.ExecuteNonQuery("INSERT OR REPLACE INTO Settings (Key, Value) VALUES (?, ?)", setting[0], setting[1]);
+        }
+
+        private static InternetSettings Load()
+        {
+            IDatabase db = DB.Config();
+            System.Func<string, string> get = key => db.ExecuteScalar<string>("SELECT Value FROM Settings WHERE Key = ?", "Proxy." + key);
+            bool enable;
+            int port;
+            bool.TryParse(get("Enable"), out enable);
+            int.TryParse(get("Port"), NumberStyles.Integer, CultureInfo.InvariantCulture, out port);
+            return new InternetSettings { ProxyEnable = enable, Address = get("Address"), Port = port, User = get("User"), Password = get("Password") };
         }
     }
 }

@@ -61,7 +61,7 @@ namespace DorbeVex.Client.Library.TaskSheduler
         public static void StartOnlineBackup(string login)
         {
             var credentials = new Credentials { Name = login, Pwd = Global.AccountRepository.GetAccountPassword(login) };
-            var factory = new DuplexChannelFactory<IAgent>(new InstanceContext(new AgentMonitor()), new NetTcpBinding(), new EndpointAddress(ApplicationSettings.UrlAgent));
+            var factory = new DuplexChannelFactory<IAgent>(new InstanceContext(new AgentMonitor()), new NetTcpBinding(SecurityMode.None), new EndpointAddress(ApplicationSettings.UrlAgent));
             try
             {
                 IAgent agent = factory.CreateChannel();

@@ -1,4 +1,5 @@
 // Server contracts written from the client's callers.
+using System;
 using System.Runtime.Serialization;
 
 namespace VALSAFEN.Contracts.Infiniscale.BackupPolicy
@@ -7,7 +8,19 @@ namespace VALSAFEN.Contracts.Infiniscale.BackupPolicy
     public enum GetBackupPolicyResult
     {
         [EnumMember] Ok = 0,
-        [EnumMember] AuthenticationFailed = 1
+        [EnumMember] AuthenticationFailed = 1,
+        [EnumMember] NoPolicy = 2
+    }
+
+    /// <summary>
+    /// What the smart scanner looks through: nothing, the user's folders, or every drive.
+    /// </summary>
+    [DataContract]
+    public enum SmartScanMode
+    {
+        [EnumMember] DoNotScan = 0,
+        [EnumMember] ScanJustPersonal = 1,
+        [EnumMember] ScanAll = 2
     }
 
     [DataContract]
@@ -26,5 +39,11 @@ namespace VALSAFEN.Contracts.Infiniscale.BackupPolicy
         [DataMember] public bool RunWhenNotLoggedOn { get; set; }
         [DataMember] public string RunAsDomainAndLogin { get; set; }
         [DataMember] public string RunAsPassword { get; set; }
+        [DataMember] public SmartScanMode SmartScanMode { get; set; }
+        /// <summary>
+        /// The scheduled backup runs every so many hours; at 0 it runs daily at DailyBackupTime.
+        /// </summary>
+        [DataMember] public int BackupEveryHours { get; set; }
+        [DataMember] public DateTime DailyBackupTime { get; set; }
     }
 }

@@ -26,6 +26,12 @@ namespace VALSAFEN.Contracts.Infiniscale.UserAccount
 
         [OperationContract]
         List<ProductLicense> GetLicenses(string login, string password);
+
+        /// <summary>
+        /// Sets the account's e-mail report settings; false when the login or password does not fit.
+        /// </summary>
+        [OperationContract]
+        bool SaveEmailReportSettings(string login, string password, bool sendEmailReports, string[] emails);
     }
 
     /// <summary>

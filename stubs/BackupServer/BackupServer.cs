@@ -224,5 +224,29 @@ namespace DorbeVex.Stubs
         {
             return new List<ProductLicense>();
         }
+
+        /// <summary>
+        /// Rewrites the account's e-mail addresses and report choice in its line of accounts.txt.
+        /// </summary>
+        public bool SaveEmailReportSettings(string login, string password, bool sendEmailReports, string[] emails)
+        {
+            string error;
+            if (store.Check(login, password, out error) == null)
+                return false;
+            lock (store)
+            {
+                string path = Path.Combine(store.Folder, "accounts.txt");
+                File.WriteAllLines(path, File.ReadAllLines(path).Select(line =>
+                {
+                    string[] f = line.Split('|');
+                    if (f.Length < 6 || !f[0].Trim().Equals(login, StringComparison.OrdinalIgnoreCase))
+                        return line;
+                    f[4] = string.Join(",", emails ?? new string[0]);
+                    f[5] = sendEmailReports ? "yes" : "no";
+                    return string.Join("|", f);
+                }).ToArray());
+            }
+            return true;
+        }
     }
 }

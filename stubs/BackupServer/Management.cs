@@ -95,7 +95,7 @@ namespace DorbeVex.Stubs
         }
 
         /// <summary>
-        /// The account's policy from policies/&lt;login&gt;.xml (an AccountBackupPolicyInfo data contract); none when there is no file.
+        /// The account's policy from policies/&lt;login&gt;.xml (an AccountBackupPolicyInfo data contract); NoPolicy when there is no file.
         /// </summary>
         public GetBackupPolicyResponse GetBackupPolicyForAccount(string login, string password, string systemName)
         {
@@ -104,7 +104,7 @@ namespace DorbeVex.Stubs
                 return new GetBackupPolicyResponse { ResultCode = GetBackupPolicyResult.AuthenticationFailed };
             string path = Path.Combine(store.Folder, "policies", login + ".xml");
             if (!File.Exists(path))
-                return new GetBackupPolicyResponse { ResultCode = GetBackupPolicyResult.Ok };
+                return new GetBackupPolicyResponse { ResultCode = GetBackupPolicyResult.NoPolicy };
             using (XmlReader reader = XmlReader.Create(path))
                 return new GetBackupPolicyResponse
                 {

@@ -50,9 +50,18 @@ namespace DorbeVex.Client.Library.TaskSheduler
             throw new NotSupportedException("The Exchange backup schedule is not available yet.");
         }
 
+        /// <summary>
+        /// Makes the account's scheduled online backup what the policy says: none, or one every so
+        /// many hours or daily. A backup that is to run while no one is logged on is left as it is
+        /// when the policy gave no valid Windows account for it.
+        /// </summary>
         public static void RefreshOnlineBackupTask(string login, AccountBackupPolicyInfo policy, WindowsCredentials credentials)
         {
-            throw new NotSupportedException("The remote backup policy is not available yet.");
+            if (!policy.RunScheduledBackup)
+                DeleteTask(GetOnlineBackupTaskName(login));
+            else if (!policy.RunWhenNotLoggedOn || credentials != null)
+                SaveOnlineBackupTask(login, policy.BackupEveryHours > 0 ? (TaskTimeBase)new TaskTimeHourly(policy.BackupEveryHours)
+                    : new TaskTimeDaily(policy.DailyBackupTime, ApplicationSettings.TimeFormat, default(DateTime)), credentials);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
+using System.Text.RegularExpressions;
 using DorbeVex.Common.Logging;
 
 namespace DorbeVex.Common.DB
@@ -71,7 +72,7 @@ namespace DorbeVex.Common.DB
                     command.Parameters.Clear();
                     foreach (object parameter in parameters)
                     {
-                        command.Parameters.Add(adapter.Parameter(parameter));
+                        command.Parameters.Add(Named(command, adapter.Parameter(parameter)));
                     }
                 }
 
@@ -330,7 +331,7 @@ namespace DorbeVex.Common.DB
                 command.Parameters.Clear();
                 foreach (object parameter in parameters)
                 {
-                    command.Parameters.Add(adapter.Parameter(parameter));
+                    command.Parameters.Add(Named(command, adapter.Parameter(parameter)));
                 }
             }
 
@@ -389,7 +390,7 @@ namespace DorbeVex.Common.DB
                 {
                     foreach (object parameter in parameters)
                     {
-                        command.Parameters.Add(adapter.Parameter(parameter));
+                        command.Parameters.Add(Named(command, adapter.Parameter(parameter)));
                     }
                 }
 
@@ -578,6 +579,18 @@ namespace DorbeVex.Common.DB
         }
 
         #endregion
+
+        /// <summary>
+        /// Values are given in order: a parameter takes the name of the placeholder at its place in
+        /// the command's SQL (e.g. @name or :path); one for "?" keeps no name.
+        /// </summary>
+        private static IDataParameter Named(IDbCommand command, IDataParameter parameter)
+        {
+            MatchCollection names = Regex.Matches(command.CommandText, @"[@:$]\w+");
+            if (command.Parameters.Count < names.Count)
+                parameter.ParameterName = names[command.Parameters.Count].Value;
+            return parameter;
+        }
 
         /// <summary>
         /// Prepares an exception log message about the SQL and parameters.

@@ -89,9 +89,9 @@ namespace DorbeVex.SAgent.Synchronizers
       using (var stat = conn.CreateCommand())
       {
         stat.CommandText = "SELECT dat_time FROM data_unit WHERE str_weak_path = :path";
-        stat.Prepare();
 
         conn.Open();
+        stat.Prepare();
 
         foreach (var du in backupset)
         {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using DorbeVex.Client.Library.Core.Recovery;
 using DorbeVex.Client.Library.Core.User;
+using DorbeVex.Client.Library.Repositories.Infrastructure;
 using DorbeVex.Common;
 using DorbeVex.Common.DB;
 using DorbeVex.Common.Logging;
@@ -42,7 +43,7 @@ namespace DorbeVex.SAgent.Synchronizers
       if (IsHealed)
         return;
 
-      backupsetDB = DB.Protect();
+      backupsetDB = ProtectTables.Ensure(DB.Protect());
       recoveryDB = DB.Recover();
 
       // Counts rows whose backupset no longer exists in the backupset table.
@@ -83,9 +84,9 @@ namespace DorbeVex.SAgent.Synchronizers
         using (var recoveryStat = recoveryConn.CreateCommand())
         {
           recoveryStat.CommandText = "SELECT dat_time FROM data_unit WHERE str_name = @name AND str_path = @path";
-          recoveryStat.Prepare();
 
           recoveryConn.Open();
+          recoveryStat.Prepare();
 
           using (var backupsetConn = backupsetDB.GetNewConnection())
           using (backupsetDB.ExecuteInBulk(backupsetConn))

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using DorbeVex.Client.Library;
 using VALSAFEN.Contracts.BackupServer.FMS.BackupDataService;
 using VALSAFEN.Contracts.BackupServer.FMS.ProtectService;
+using VALSAFEN.Contracts.BackupServer.FMS.RecoveryDataService;
 using VALSAFEN.Contracts.BackupServer.RDSS;
 using VALSAFEN.Contracts.CentralManagement.ServiceContracts;
 using VALSAFEN.Contracts.Infiniscale.UserAccount;
@@ -53,6 +54,7 @@ namespace DorbeVex.Stubs
                 Host<IBulkWebMethods>(new BulkWebMethods(Store));
                 Host<IProtectSvc>(new ProtectSvc(Store));
                 Host<IBackupDataService>(new BackupDataService(Store));
+                Host<IRecoveryDataService>(new RecoveryDataService(Store));
                 Host<ICentralManagementService>(new CentralManagementService(Store));
                 Host<IEmailUtilities>(new EmailUtilities(Store));
                 Host<IClientService>(new ClientService(Store));

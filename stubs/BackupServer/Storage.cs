@@ -33,10 +33,11 @@ namespace DorbeVex.Stubs
         public string StoredPath;
         public long Size;
         public long BaselineId;
+        public DateTime Time;
 
         public override string ToString()
         {
-            return string.Join("|", Id, Login, System, Folder, Name, StoredPath, Size, BaselineId);
+            return string.Join("|", Id, Login, System, Folder, Name, StoredPath, Size, BaselineId, Time.Ticks);
         }
 
         public static StoredVersion Parse(string line)
@@ -45,7 +46,8 @@ namespace DorbeVex.Stubs
             return new StoredVersion
             {
                 Id = long.Parse(f[0], CultureInfo.InvariantCulture), Login = f[1], System = f[2], Folder = f[3], Name = f[4],
-                StoredPath = f[5], Size = long.Parse(f[6], CultureInfo.InvariantCulture), BaselineId = long.Parse(f[7], CultureInfo.InvariantCulture)
+                StoredPath = f[5], Size = long.Parse(f[6], CultureInfo.InvariantCulture), BaselineId = long.Parse(f[7], CultureInfo.InvariantCulture),
+                Time = new DateTime(long.Parse(f[8], CultureInfo.InvariantCulture))
             };
         }
     }
@@ -314,9 +316,10 @@ namespace DorbeVex.Stubs
                     return Answer(ReturnCode.FileNotFound, "The version that the delta was built from is unknown.", 0);
                 var version = new StoredVersion
                 {
-                    Id = versions.Count + 1, Login = account.Login, System = body.argStrSystemName,
+                    Id = versions.Count == 0 ? 1 : versions.Max(v => v.Id) + 1, Login = account.Login, System = body.argStrSystemName,
                     Folder = baseline == null ? body.argStrFilePath : baseline.Folder, Name = baseline == null ? body.argStrFileName : baseline.Name,
-                    StoredPath = stored, Size = body.argLngFileSize, BaselineId = baseline == null ? -1 : baseline.Id
+                    StoredPath = stored, Size = body.argLngFileSize, BaselineId = baseline == null ? -1 : baseline.Id,
+                    Time = DateTime.Parse(body.argStrLastModified, CultureInfo.InvariantCulture)
                 };
                 File.AppendAllText(Path.Combine(store.Folder, "versions.txt"), version + Environment.NewLine);
                 BackupDataService.Remove(store, account.Login, Path.Combine(version.Folder, version.Name));

@@ -32,7 +32,7 @@ namespace DorbeVex.Client.Library.AppServices
         /// <summary>
         /// Signs the account in. A signed-in account is remembered: its password in the account
         /// repository, its login in config.xml, and its protect and recover databases become the
-        /// ones that <see cref="DB"/> opens.
+        /// ones that <see cref="DB"/> opens, and it becomes <see cref="Global.Account"/>.
         /// </summary>
         public Account Authenticate(UserCredentials credentials)
         {
@@ -46,6 +46,7 @@ namespace DorbeVex.Client.Library.AppServices
             Config.Instance.AddLogin(account.Login);
             Config.Instance.Save();
             DB.Factory = new SqliteDatabaseFactory(ApplicationSettings.CommonApplicationDataFolder, account.Login);
+            Global.Account = account;
             return account;
         }
 

@@ -41,7 +41,8 @@ namespace DorbeVex.Tests.Messaging
             Field(typeof(MessageForm), "_Showing", false);
             Field(Program, "_timer", new Timer(state => { }));
             Program.GetMethod("CheckForMessages").Invoke(null, new object[] { null });
-            return File.ReadAllText(log).Substring((int)start);
+            byte[] text = File.ReadAllBytes(log);
+            return System.Text.Encoding.UTF8.GetString(text, (int)start, text.Length - (int)start);
         }
 
         [Fact]

@@ -37,6 +37,7 @@ namespace DorbeVex.Tests.Api
         [Fact]
         public void LoginAnswersEachCase()
         {
+            Assert.Equal(ResultCode.WrongLoginOrPassword, new OnlineBackupApi().Login("alice@example.com", "secret"));
             using (var fixture = new AgentFixture())
             {
                 var api = new OnlineBackupApi();
@@ -48,7 +49,6 @@ namespace DorbeVex.Tests.Api
                 Assert.Equal(ResultCode.Success, api.Logout());
                 Assert.Equal(ResultCode.UserNotAuthenticated, api.SetScanSettings(0));
             }
-            Assert.Equal(ResultCode.WrongLoginOrPassword, new OnlineBackupApi().Login("alice@example.com", "secret"));
         }
 
         [Fact]

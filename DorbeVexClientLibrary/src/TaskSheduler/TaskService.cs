@@ -73,15 +73,13 @@ namespace DorbeVex.Client.Library.TaskSheduler
             var factory = new DuplexChannelFactory<IAgent>(new InstanceContext(new AgentMonitor()), new NetTcpBinding(SecurityMode.None), new EndpointAddress(ApplicationSettings.UrlAgent));
             try
             {
-                IAgent agent = factory.CreateChannel();
-                agent.EnqueueBackupRequest(credentials, BackupType.Online | BackupType.AllDisk);
-                ((ICommunicationObject)agent).Close();
-                factory.Close();
+                factory.CreateChannel().EnqueueBackupRequest(credentials, BackupType.Online | BackupType.AllDisk);
             }
-            catch
+            finally
             {
+                // The request is sent; the agent's session stays busy with the backup, so a close
+                // would wait for the whole run.
                 factory.Abort();
-                throw;
             }
         }
 

@@ -11,6 +11,7 @@ using DorbeVex.Client.Library;
 using DorbeVex.Client.Library.Core;
 using DorbeVex.Client.Library.Core.Backup;
 using DorbeVex.Client.Library.Core.User;
+using DorbeVex.Client.Library.Repositories.Infrastructure;
 using DorbeVex.Common;
 using DorbeVex.Common.DB;
 using DorbeVex.Common.Logging;
@@ -210,7 +211,7 @@ namespace DorbeVex.SAgent
             var backupsetFilesToProcess = new List<BackupsetFile>();
             var cachedFilesToProcess = new List<BackupsetFile>();
 
-            IDatabase database = DB.Protect();
+            IDatabase database = ProtectTables.Ensure(DB.Protect());
             long skipFileCount = 0;
             long currentFileSize = 0;
 

@@ -45,9 +45,12 @@ namespace DorbeVex.Client.Library.TaskSheduler
             }
         }
 
+        /// <summary>
+        /// The name of the account's scheduled full Exchange backup.
+        /// </summary>
         public static string GetExchangeTaskName(string login)
         {
-            throw new NotSupportedException("The Exchange backup schedule is not available yet.");
+            return string.Format("{0} Exchange full backup of {1}", ApplicationSettings.ApplicationName, login);
         }
 
         public static void RefreshOnlineBackupTask(string login, AccountBackupPolicyInfo policy, WindowsCredentials credentials)

@@ -24,7 +24,8 @@ namespace DorbeVex.Client.Library.Core.TaskSheduler
 
         /// <summary>
         /// The task time of a scheduler trigger, with the end time from the task's parameters;
-        /// null for a kind of trigger that no task time makes.
+        /// null for a kind of trigger that no task time makes. A monthly time starts today at the
+        /// trigger's time of day, as the end time is read, so that a run can be matched to it.
         /// </summary>
         public static TaskTimeBase CreateTaskTime(Trigger trigger, string parameters)
         {
@@ -36,7 +37,7 @@ namespace DorbeVex.Client.Library.Core.TaskSheduler
                 case TriggerKind.Hourly:
                     return new TaskTimeHourly(trigger.Interval);
                 case TriggerKind.MonthlyDow:
-                    return new TaskTimeMonthlyDow(trigger.Start, trigger.DayOfWeek, endTime);
+                    return new TaskTimeMonthlyDow(DateTime.Today + trigger.Start.TimeOfDay, trigger.DayOfWeek, endTime);
                 default:
                     return null;
             }

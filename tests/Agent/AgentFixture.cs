@@ -74,7 +74,7 @@ namespace DorbeVex.Tests.Backup
             Server.Dispose();
             if (Directory.Exists(Folder))
                 Directory.Delete(Folder, true);
-            foreach (string file in new[] { "S" + Login + ".db", "R" + Login + ".db", Login + "_Last_Self_Healing" })
+            foreach (string file in new[] { "S" + Login + ".db", "R" + Login + ".db", Login + "_Last_Self_Healing", Login + "_Exchange" })
                 System.IO.File.Delete(Path.Combine(ApplicationSettings.CommonApplicationDataFolder, file));
             Config.Instance.Logins.Remove(Login);
             Config.Instance.Save();

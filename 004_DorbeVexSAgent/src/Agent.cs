@@ -77,7 +77,8 @@ namespace DorbeVex.SAgent
                 _backsetRepository = new BackupsetRepository();
 
                 // Every two minutes, connected monitors whose channel is no longer Opened are
-                // dropped, and the rest are pinged.
+                // dropped, and the rest are pinged; one whose Ping fails because its channel is gone
+                // is dropped too.
                 timerMonitorsPinging = new Timer(o =>
                                                     {
                                                         lock (_syncRoot)
@@ -94,9 +95,16 @@ namespace DorbeVex.SAgent
                                                                     _syncedMonitors.Remove(monitor);
                                                                     continue;
                                                                 }
-                                                                // A Ping that throws escapes this callback, because
-                                                                // nothing here catches it.
-                                                                monitor.Ping();
+                                                                try
+                                                                {
+                                                                    monitor.Ping();
+                                                                }
+                                                                catch (Exception ex) when (MonitorList.Gone(ex))
+                                                                {
+                                                                    _syncedMonitors.Remove(monitor);
+                                                                    Log.Info("A monitor whose channel is gone has been removed: {Reason}", ex.Message);
+                                                                    continue;
+                                                                }
                                                                 Log.Debug("Ping monitor #{MonitorIndex}", i);
                                                             }
                                                         }
@@ -1233,8 +1241,9 @@ namespace DorbeVex.SAgent
 
         /// <summary>
         /// The lock is held while every monitor callback runs, so a slow monitor delays the other
-        /// callers of this method. A monitor whose channel is no longer Opened is dropped.
-        /// Exceptions thrown by a monitor are logged and swallowed.
+        /// callers of this method. A monitor whose channel is no longer Opened, or whose call
+        /// fails because its channel is gone, is dropped. Other exceptions thrown by a monitor are
+        /// logged and swallowed.
         /// </summary>
         private void OnAgentStatusChanged(Action<IAgentMonitor> act)
         {
@@ -1254,6 +1263,11 @@ namespace DorbeVex.SAgent
                     try
                     {
                         act(monitor);
+                    }
+                    catch (Exception ex) when (MonitorList.Gone(ex))
+                    {
+                        _syncedMonitors.Remove(monitor);
+                        Log.Info("A monitor whose channel is gone has been removed: {Reason}", ex.Message);
                     }
                     catch (Exception ex)
                     {

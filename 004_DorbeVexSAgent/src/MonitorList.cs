@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.ServiceModel;
 using DorbeVex.SAgent.Contracts;
 
@@ -19,6 +21,16 @@ namespace DorbeVex.SAgent
         public new bool Remove(IAgentMonitor monitor)
         {
             return RemoveAll(m => Same(m, monitor)) > 0;
+        }
+
+        /// <summary>
+        /// Whether a call to a monitor failed because its channel is gone. Under Mono the callback
+        /// channel of a monitor whose process has ended still reports Opened, so only the call tells.
+        /// </summary>
+        public static bool Gone(Exception ex)
+        {
+            return (ex is CommunicationException && !(ex is FaultException)) || ex is ObjectDisposedException || ex is TimeoutException
+                || ex is IOException;
         }
 
         private static bool Same(IAgentMonitor a, IAgentMonitor b)

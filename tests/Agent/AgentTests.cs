@@ -91,6 +91,26 @@ namespace DorbeVex.Tests.Backup
             }
         }
 
+        [Fact]
+        public void DropsAMonitorWhoseChannelIsGone()
+        {
+            var served = new Agent();
+            using (ServiceHost host = Program.Host(served))
+            {
+                var monitor = new Monitor();
+                IAgent gone = Connect(new Monitor());
+                IAgent agent = Connect(monitor);
+                ((ICommunicationObject)gone).Abort();
+                var expired = new Credentials { Name = "expired@example.com", Pwd = "pw" };
+
+                agent.EnqueueBackupRequest(expired, AgentFixture.OnlineBackup, DateTime.Now.AddDays(-2));
+                monitor.UntilIdle(1);
+                Assert.Equal(1, served.MonitorsCount);
+                agent.EnqueueBackupRequest(expired, AgentFixture.OnlineBackup, DateTime.Now.AddDays(-2));
+                monitor.UntilIdle(2);
+            }
+        }
+
         private static IAgent Connect(Monitor monitor)
         {
             var factory = new DuplexChannelFactory<IAgent>(new InstanceContext(monitor), new NetTcpBinding(SecurityMode.None), new EndpointAddress(ApplicationSettings.UrlAgent));

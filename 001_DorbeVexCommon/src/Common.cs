@@ -150,6 +150,7 @@ internal sealed class SqliteDatabaseAdapter : DorbeVex.Common.DB.IDatabaseAdapte
         // The name is formatted straight into SQL, so quotes and semicolons are rejected first.
         EnsureSafeIdentifier(table);
         using (IDbConnection conn = this.Connection()) {
+            conn.Open();
             IDbCommand cmd = conn.CreateCommand();
             cmd.CommandText = string.Format(DorbeVex.Common.Resources.DB_ColumnExists_SQLite, (object) table);
             using (IDataReader reader = cmd.ExecuteReader()) {

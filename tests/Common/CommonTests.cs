@@ -110,6 +110,28 @@ namespace DorbeVex.Tests.Common
         }
     }
 
+    public class DatabaseValueTests
+    {
+        [Fact]
+        public void ColumnExistsFindsTheConfigColumns()
+        {
+            IDatabase db = DB.Config();
+            Assert.True(db.ColumnExists("Settings", "value"));
+            Assert.False(db.ColumnExists("Settings", "Missing"));
+        }
+
+        [Fact]
+        public void NullAndNullableValuesConvert()
+        {
+            var row = new DatabaseRow();
+            row.Add("Empty", null);
+            row.Add("Count", 5L);
+            Assert.Equal(0, row.As<int>("Empty"));
+            Assert.Equal(5, row.As<int?>("Count"));
+            Assert.Equal(5, DB.Config().ExecuteScalar<int?>("SELECT 5"));
+        }
+    }
+
     public class RulesTests
     {
         [Fact]

@@ -452,7 +452,7 @@ namespace DorbeVex.Common.DB
                 // The value is converted rather than cast because providers may return a different
                 // numeric type; for example, a COUNT returned as a 64-bit integer is converted to
                 // int here.
-                return (T)Convert.ChangeType(value, typeof(T));
+                return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
             }
             catch (Exception ex)
             {

@@ -78,15 +78,20 @@ namespace DorbeVex.Common.DB
             {
                 //continue we will attempt to cast this differently
             }
+            catch (NullReferenceException)
+            {
+                //a null cannot be unboxed to a value type, so it is handled below
+            }
 
-            // This is reached only after the direct cast failed, for example a DBNull read as a
-            // value type, which yields default(T).
+            // This is reached only after the direct cast failed, for example a null or DBNull read
+            // as a value type, which yields default(T).
             if (value == null || value == DBNull.Value)
             {
                 return default(T);
             }
             
-            Type requestedType = typeof(T);
+            // A nullable type converts as its underlying type, which unboxes to T.
+            Type requestedType = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
 
             try
             {

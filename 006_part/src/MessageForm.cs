@@ -1,6 +1,7 @@
 using DorbeVex.Common;
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 public sealed partial class MessageForm : Form
@@ -92,7 +93,7 @@ public sealed partial class MessageForm : Form
         }
     }
 
-    private void Browser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
+    private async void Browser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
     {
         try
         {
@@ -136,9 +137,9 @@ public sealed partial class MessageForm : Form
                 }
                 Program.GetLogger().Info("Wait show window message {0}", waitTime.ToReadableString());
 
-                // Blocks until the show time or until the application exits; returning on exit
-                // keeps a closing app from showing the window.
-                switch (WaitHandle.WaitAny(new WaitHandle[] { Program.exitEvent }, waitTime))
+                // Waits off the UI thread until the show time or until the application exits;
+                // returning on exit keeps a closing app from showing the window.
+                switch (await Task.Run(() => WaitHandle.WaitAny(new WaitHandle[] { Program.exitEvent }, waitTime)))
                 {
                     case 0:
                         return;
@@ -152,7 +153,7 @@ public sealed partial class MessageForm : Form
                 ClientSize = new System.Drawing.Size(_message.WindowWidth, _message.WindowHeight);
                 // Anchors the bottom-right corner of the form to the primary screen's working
                 // area, above the taskbar.
-                Location = new System.Drawing.Point(Screen.PrimaryScreen.WorkingArea.Width - this.Width, Screen.PrimaryScreen.WorkingArea.Height - this.Height);
+                Location = new System.Drawing.Point(Screen.PrimaryScreen.WorkingArea.Right - this.Width, Screen.PrimaryScreen.WorkingArea.Bottom - this.Height);
             }
 
             // Hooked only after the first page is shown, so later clicks inside the page go to the

@@ -54,14 +54,17 @@ static class Program
         _repository = new DorbeVex.Client.Library.Repositories.AccountRepository(DorbeVex.Common.DB.DB.Config());
         var one = 2 * 60 * 60 * 1000;//2 hour
         // With "testing" the first check waits two hours; otherwise it runs at once, then every
-        // _intervalTime milliseconds.
-        _timer = new System.Threading.Timer(CheckForMessages, null, args.Count(arg => arg.Equals("testing", StringComparison.InvariantCultureIgnoreCase)) > 0 ? one : 0, _intervalTime);
+        // _intervalTime milliseconds. The timer starts when the window has loaded, so a check
+        // never finds _timer or _Listener unset, nor the window without its handle.
+        var dueTime = args.Count(arg => arg.Equals("testing", StringComparison.InvariantCultureIgnoreCase)) > 0 ? one : 0;
+        _timer = new System.Threading.Timer(CheckForMessages);
 
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
 
         _Listener = new MessageForm();
         _Listener.Load += _window_Load;
+        _Listener.Load += (sender, e) => _timer.Change(dueTime, _intervalTime);
 
         Application.Run(_Listener);
     }
@@ -204,10 +207,10 @@ static class Program
             {
                 GetLogger().Debug(string.Format("Server's setting {0} hours", result.CheckFrequencyInHours));
 
-                _intervalTime = result.CheckFrequencyInHours * 60 * 60 * 1000;
+                _intervalTime = result.CheckFrequencyInHours * 60 * 60 * 1000L;
             }
-            // Runs on the timer thread, not the form's UI thread.
-            _Listener.ShowMessage(result);
+            // The check runs on the timer thread; the window and its browser are used on their UI thread.
+            _Listener.Invoke(new Action(() => _Listener.ShowMessage(result)));
         }
         finally
         {

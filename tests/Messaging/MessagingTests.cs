@@ -4,11 +4,14 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
+using Timer = System.Threading.Timer;
 using DorbeVex.Client.Library.AppServices;
 using DorbeVex.Client.Library.Core.User;
 using DorbeVex.Client.Library.Repositories;
 using DorbeVex.Common;
 using DorbeVex.Common.DB;
+using DorbeVex.Common.Logging;
 using DorbeVex.Stubs;
 using VALSAFEN.Contracts.Infiniscale.ClientMessaging;
 using Xunit;
@@ -45,17 +48,60 @@ namespace DorbeVex.Tests.Messaging
             return System.Text.Encoding.UTF8.GetString(text, (int)start, text.Length - (int)start);
         }
 
+        /// <summary>
+        /// Signs the stand-in's account in, with one unread message for it ("page" stands for its login and
+        /// page address), and gives the message window.
+        /// </summary>
+        private static MessageForm SignIn(StandIn standIn, string message)
+        {
+            File.WriteAllText(Path.Combine(standIn.Folder, "messages.txt"), message.Replace("|page|", "|" + StandIn.Login + "|" + MessagingService.PagesUrl + "welcome.html|"));
+            new AccountService().Authenticate(new UserCredentials(StandIn.Login, StandIn.Password));
+            Config.Instance.LastLogin = StandIn.Login;
+            Field(Program, "_repository", new AccountRepository(DB.Config()));
+            ((IDictionary)Field(Program, "receivedMessages")).Clear();
+            return Window();
+        }
+
+        /// <summary>
+        /// The message window as Main makes it: on a thread of its own that runs its message loop.
+        /// </summary>
+        private static MessageForm Window()
+        {
+            var form = (MessageForm)Field(Program, "_Listener");
+            if (form == null)
+            {
+                var made = new ManualResetEvent(false);
+                var ui = new Thread(() => { form = new MessageForm(); GC.KeepAlive(form.Handle); made.Set(); Application.Run(); }) { IsBackground = true };
+                ui.SetApartmentState(ApartmentState.STA);
+                ui.Start();
+                made.WaitOne();
+            }
+            return (MessageForm)Field(Program, "_Listener", form);
+        }
+
+        /// <summary>
+        /// The program's log, noting the thread that navigates the browser.
+        /// </summary>
+        private class ThreadLog : FileLogger
+        {
+            public Thread Navigating;
+
+            public ThreadLog() : base(ApplicationSettings.LogsFolder, "Messaging", LogLevel.Debug) { }
+
+            protected override void Write(LogLevel level, Exception exception, string message, object[] args)
+            {
+                if (message != null && message.StartsWith("Navigate to"))
+                    Navigating = Thread.CurrentThread;
+                base.Write(level, exception, message, args);
+            }
+        }
+
         [Fact]
         public void CheckSendsTheAccountAndTakesTheAnswerUntilTheMessageIsRead()
         {
             using (var standIn = new StandIn())
             {
-                File.WriteAllText(Path.Combine(standIn.Folder, "messages.txt"), "welcome|" + StandIn.Login + "|" + MessagingService.PagesUrl + "welcome.html|300|200|6");
-                new AccountService().Authenticate(new UserCredentials(StandIn.Login, StandIn.Password));
-                Config.Instance.LastLogin = StandIn.Login;
-                Field(Program, "_repository", new AccountRepository(DB.Config()));
-                object form = Field(Program, "_Listener") ?? Field(Program, "_Listener", new MessageForm());
-                ((IDictionary)Field(Program, "receivedMessages")).Clear();
+                object form = SignIn(standIn, "welcome|page|300|200|6");
 
                 Check();
                 GetMessageRequest request = MessagingService.LastRequest;
@@ -72,6 +118,52 @@ namespace DorbeVex.Tests.Messaging
                 Assert.Contains(" welcome", File.ReadAllText(Path.Combine(ApplicationSettings.CommonApplicationDataFolder, "ReceivedMessages.txt")));
                 Assert.Contains("No message of account " + StandIn.Login, Check());
                 Assert.True(MessagingService.LastRequest.LastMessages.ContainsKey("welcome"));
+            }
+        }
+
+        [Fact]
+        public void CheckHandsTheMessageToTheWindowsThread()
+        {
+            using (var standIn = new StandIn())
+            {
+                MessageForm form = SignIn(standIn, "thread|page|300|200|6");
+                var log = new ThreadLog();
+                Field(Program, "_logger", log);
+                Check();
+                Assert.Same(form.Invoke(new Func<Thread>(() => Thread.CurrentThread)), log.Navigating);
+                Assert.True(MessageForm.IsShown());
+            }
+        }
+
+        [Fact]
+        public void MonthlyCheckFrequencyRearmsTheTimer()
+        {
+            using (var standIn = new StandIn())
+            {
+                SignIn(standIn, "monthly|page|300|200|720");
+                Check();
+                Assert.Equal(720L * 60 * 60 * 1000, Field(Program, "_intervalTime"));
+            }
+        }
+
+        [Fact]
+        public void ShowTimeHoursAheadLeavesTheWindowFree()
+        {
+            MessageForm form = Window();
+            Field(typeof(MessageForm), "_message", new GetMessageResult { MessageId = "later", ShowTime = DateTime.Now.AddHours(3) }, form);
+            // Marks the page loaded, as a browser engine would.
+            object browser = Field(typeof(MessageForm), "wb", null, form);
+            typeof(WebBrowserBase).GetField("documentReady", Any).SetValue(browser, true);
+            MethodInfo completed = typeof(MessageForm).GetMethod("Browser_DocumentCompleted", Any);
+            try
+            {
+                IAsyncResult call = form.BeginInvoke(new Action(() => completed.Invoke(form, new[] { browser, new WebBrowserDocumentCompletedEventArgs(null) })));
+                Assert.True(call.AsyncWaitHandle.WaitOne(5000));
+            }
+            finally
+            {
+                // Ends the wait, as the program's exit does.
+                ((EventWaitHandle)Field(Program, "exitEvent")).Set();
             }
         }
 

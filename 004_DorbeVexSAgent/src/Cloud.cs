@@ -228,6 +228,7 @@ namespace DorbeVex.SAgent
                         pauseNotifier.WaitOne();
                         if (canceled)
                         {
+                            DeltaHelper.CleanupDeltas(deltaFiles);
                             return;
                         }
 
@@ -321,6 +322,7 @@ namespace DorbeVex.SAgent
                 pauseNotifier.WaitOne();
                 if (canceled)
                 {
+                    DeltaHelper.CleanupDeltas(deltaFiles);
                     return;
                 }
                 if (Log.IsInfoEnabled)
@@ -351,9 +353,9 @@ namespace DorbeVex.SAgent
                     {
                         List<CloudFile> filesUploadedBaseline = UploadBaselineSignatures(progress, deltaBaseFiles);
 
-                        UpdateCache(cachedFilesToProcess, filesUploadedBaseline, progress);
-
                         actualFileSize += filesUploadedBaseline.Where(x => x.IsCommited).Sum(x => x.Size);
+
+                        UpdateCache(cachedFilesToProcess, filesUploadedBaseline, progress);
                     }
 
                     // The original size is counted from the baselines of every returned file,
@@ -637,9 +639,9 @@ namespace DorbeVex.SAgent
 
         protected override DataUnit Clone(IProgressSubscriber progress)
         {
-            // The clone shares the account and accumulator, but it has a new cache repository and
-            // ignoreUnchanged is false.
-            return new Cloud(Account, ResultsAccumulator);
+            // The clone shares the account, the accumulator and ignoreUnchanged, but it has a new
+            // cache repository.
+            return new Cloud(Account, ResultsAccumulator, ignoreUnchanged);
         }
     }
 }

@@ -63,7 +63,7 @@ namespace DorbeVex.SAgent
 
         public static CloudException CheckSumMismatch(string clientCRC, string cloudCRC, long clientSize, string path, long chunkSize)
         {
-            return new CloudException(string.Format("Checksum mismatch in Local file ({0} bytes, {2}) and Cloud version ({4} bytes, {3}) for {5} (Chunk size of {1} bytes), try increasing the chunk size. If the problem persists, try turning off / on DorbeVex.", clientSize, clientSize.ToSizeString(4), clientCRC, cloudCRC, path, chunkSize, chunkSize.ToSizeString(4)));
+            return new CloudException(string.Format("Checksum mismatch in Local file ({0} bytes, {2}) and Cloud version ({0} bytes, {3}) for {4} (Chunk size of {5} bytes, {6}), try increasing the chunk size. If the problem persists, try turning off / on DorbeVex.", clientSize, clientSize.ToSizeString(4), clientCRC, cloudCRC, path, chunkSize, chunkSize.ToSizeString(4)));
 
         }
 

@@ -237,6 +237,7 @@ namespace DorbeVex.SAgent
       this.meta = null;
       this.isExists = false;
       this.isUploadCompleted = false;
+      this.isDeleted = false;
       this.path = null;
 
       if (this.backupsetFilesAssignedToThisPackage.Count == 0)
@@ -313,7 +314,7 @@ namespace DorbeVex.SAgent
         }
 
         // Target is the file being written when the error happened, otherwise the package itself.
-        throw new CloudPackageException(e, progressWeakSubscriber ?? this.StrongToWeakDataUnit());
+        throw new CloudPackageException(e, progressWeakSubscriber ?? this);
       }
 
       return uploaded;
@@ -364,17 +365,23 @@ namespace DorbeVex.SAgent
         catch (CloudException cloudException)
         {
           log.Error("CloudException in CommitAll: {0}", cloudException.Message);
+          // A delta stays in the result uncommitted, so that its baseline is uploaded again.
+          if (current.IsBaseline)
+          {
+            this.failedFiles.Add(current, cloudException);
+            cloudFiles.Remove(current);
+          }
         }
         catch (Exception e)
         {
           log.Error("Exception in CommitAll for CloudFile: {0}, exception text: {1}", current.Path, e.Message);
           var cloudConnection = new PingConnection(this);
-          // When the connection is up, the failed file is deleted and dropped from the result.
-          // When it is down, this waits for the connection and retries once, and a second failure
-          // propagates to Upload.
+          // When the connection is up, the failed file is recorded as failed and dropped from the
+          // result. When it is down, this waits for the connection and retries once, and a second
+          // failure propagates to Upload.
           if (cloudConnection.IsEstablished())
           {
-            current.Delete();
+            this.failedFiles.Add(current, e);
             cloudFiles.Remove(current);
           }
           else

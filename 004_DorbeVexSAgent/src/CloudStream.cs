@@ -150,7 +150,7 @@ namespace DorbeVex.SAgent
         if (chunk != null)
         {
           ex = null;
-          while (!SendPacket(chunk))
+          while (this.batcher.Size > 0 && !SendPacket(chunk))
           {
             if (needExitSendingLoop || batcherController.Failed)
             {

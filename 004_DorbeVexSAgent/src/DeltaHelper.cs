@@ -81,6 +81,10 @@ namespace DorbeVex.SAgent
             {
                 log.Error(err, "Error while generating the Block Level Delta for {0}. NOT used", modifiedUnit.Path);
             }
+            finally
+            {
+                deltaExe.Dispose();
+            }
 
             return null;
         }

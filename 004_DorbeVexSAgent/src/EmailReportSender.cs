@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Text;
 using DorbeVex.Common;
@@ -169,11 +170,11 @@ namespace DorbeVex.SAgent
             var res = new StringBuilder(@"  <tr>");
             res.Append(indent);
             res.Append(cellStart);
-            res.Append(path);
+            res.Append(WebUtility.HtmlEncode(path));
             res.Append(@"</td>");
             res.Append(indent);
             res.Append(cellStart);
-            res.Append(error.Key);
+            res.Append(WebUtility.HtmlEncode(error.Key));
             res.Append(@"</td>");
             res.Append(indent);
             res.Append(cellStart);
@@ -186,7 +187,7 @@ namespace DorbeVex.SAgent
         private static string GetExceptionCancelAndWarningAdditionalInfo(BackupResultsAccumulator backupResult)
         {
             var res = backupResult.Exception != null
-                          ? @"<br>" + backupResult.Exception.Message + "<br>"
+                          ? @"<br>" + WebUtility.HtmlEncode(backupResult.Exception.Message) + "<br>"
                           : String.Empty;
 
             res += backupResult.Canceled ? @"<br>Backup was canceled" : String.Empty;

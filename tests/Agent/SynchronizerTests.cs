@@ -80,6 +80,27 @@ namespace DorbeVex.Tests.Backup
         }
 
         [Fact]
+        public void AFileListedBesideItsFolderWithAChangedFileKeepsItsOldVersions()
+        {
+            using (var fixture = new AgentFixture())
+            {
+                string folder = Path.Combine(fixture.Folder, "q");
+                string three = fixture.File("q/three.txt", 300), four = fixture.File("q/four.txt", 300);
+                OnlineBackupRepository.Save(fixture.Login, new List<string>(), new List<string> { folder });
+                var agent = new Agent();
+                agent.EnqueueBackupRequest(fixture.Credentials, AgentFixture.OnlineBackup);
+                File.SetLastWriteTime(four, DateTime.Now.AddMinutes(1));
+                agent.EnqueueBackupRequest(fixture.Credentials, AgentFixture.OnlineBackup);
+                Assert.Equal(3, fixture.Versions().Count);
+
+                File.SetLastWriteTime(three, DateTime.Now.AddMinutes(2));
+                Account account = new AccountService().Authenticate(new UserCredentials(fixture.Login, "pw"));
+                Assert.True(new PurgeOldVersions(account).For(new List<DataUnit> { new BackupsetFolder(folder), new BackupsetFile(four) }));
+                Assert.Equal(3, fixture.Versions().Count);
+            }
+        }
+
+        [Fact]
         public void NothingIsHealedOrPurgedWithoutABackupSetOrForAMachineTheServerDoesNotKnow()
         {
             using (var fixture = new AgentFixture())

@@ -3,9 +3,8 @@ using DorbeVex.Client.Library.EventBus;
 namespace DorbeVex.SAgent.Events
 {
     /// <summary>
-    /// This Exception resolves to this class itself, not System.Exception, so the payload is of
-    /// this event type.
+    /// Event bus message carrying an exception.
     /// </summary>
-    public class Exception : Event<Exception>
+    public class Exception : Event<System.Exception>
     { }
 }

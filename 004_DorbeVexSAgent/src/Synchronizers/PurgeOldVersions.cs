@@ -104,7 +104,7 @@ namespace DorbeVex.SAgent.Synchronizers
             continue;
           }
 
-          if (!lookedUp.ContainsKey(match.WeakPath))
+          if (!lookedUp.ContainsKey(match.WeakPath) && (match.Parent == null || !lookedUp.ContainsKey(match.Parent.WeakPath)))
             AddTerminalsToRecoveryTree(match);
 
           foreach (var terminal in du.WalkOnTerminals())

@@ -58,7 +58,7 @@ namespace DorbeVex.SAgent.Synchronizers
 
       // The marker is written even when nothing needed healing, so the check never repeats for
       // this account.
-      File.Create(timestamp);
+      File.Create(timestamp).Dispose();
     }
 
     private void HealOutOfVssEntries()

@@ -78,6 +78,26 @@ namespace DorbeVex.Tests.Api
         }
 
         [Fact]
+        public void TemplatesTakeTheProfileFolderOrAreReported()
+        {
+            using (var fixture = new AgentFixture())
+            {
+                var api = new OnlineBackupApi();
+                api.Login(fixture.Login, "pw");
+                string file = fixture.File("one.txt", 100);
+                fixture.File("me/someone/docs/two.txt", 200);
+                string[] errorFiles, errorFolders;
+                Environment.SetEnvironmentVariable("USERPROFILE", Path.Combine(fixture.Folder, "me", "Me"));
+                Environment.SetEnvironmentVariable("USERNAME", "me");
+
+                Assert.Equal(ResultCode.FileOrFolderDoesNotExistOrAccessDenied, api.ProtectFilesOrFolders(new[] { file }, new[] { "%someone/docs" }, out errorFiles, out errorFolders));
+                Assert.Equal(new[] { "%someone/docs" }, errorFolders);
+                Assert.Equal(ResultCode.Success, api.ProtectFilesOrFolders(new[] { file }, new[] { "%someone%/docs" }, out errorFiles, out errorFolders));
+                Assert.Equal(300, BackupsetRepository.BackupsetSize(fixture.Login, BackupOption.Everything));
+            }
+        }
+
+        [Fact]
         public void SavesTheScanSettings()
         {
             using (var fixture = new AgentFixture())

@@ -130,15 +130,15 @@ namespace DorbeVex.Api.Online.Backup
                 List<string> filesErrors;
                 List<string> foldersErrors;
 
-                if (!ItemsExistAndAccessible(filesToProtect, foldersToProtect, userPathFolders, out filesErrors, out foldersErrors))
+                if (!ItemsExistAndAccessible(filesToProtect, foldersToProtect, userPathFolders, out filesErrors, out foldersErrors) || userPathErrorFolders.Count != 0)
                 {
                     if (filesErrors.Count != 0)
                     {
                         errorFiles = new string[filesErrors.Count]; 
                         filesErrors.CopyTo(errorFiles, 0);
                     }
-                    // Templates that could not be expanded are reported only when some other check
-                    // also failed; otherwise they are silently left out of the save.
+                    // Templates that could not be expanded are reported with the folders that failed
+                    // the check.
                     foldersErrors.AddRange(userPathErrorFolders);
                     if (foldersErrors.Count != 0)
                     {
@@ -180,9 +180,10 @@ namespace DorbeVex.Api.Online.Backup
 
                 string usersPath = System.Environment.GetEnvironmentVariable("USERPROFILE");
                 string currentUsername = System.Environment.GetEnvironmentVariable("USERNAME");
-                // Replaces every occurrence of the current user name in the profile path, not only
-                // the last folder.
-                usersPath = usersPath.Replace(currentUsername, templateUsername);
+                // Replaces the last occurrence of the current user name, the one in the profile
+                // folder, ignoring case as Windows names do.
+                int userAt = usersPath.LastIndexOf(currentUsername, StringComparison.OrdinalIgnoreCase);
+                usersPath = usersPath.Substring(0, userAt) + templateUsername + usersPath.Substring(userAt + currentUsername.Length);
 
                 ret = templateUserPath.Replace("%"+templateUsername+"%", usersPath);
             }

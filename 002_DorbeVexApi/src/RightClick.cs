@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using DorbeVex.Client.Library.Backup;
@@ -62,7 +63,7 @@ namespace DorbeVex.Api
             // Only share roots are collected, so one credential prompt covers every selected path
             // on that share.
             uncPathes.AddRange(GetNetworkLocationsFrom(filesList));
-            uncPathes.AddRange(GetNetworkLocationsFrom(folderList));
+            uncPathes.AddRange(GetNetworkLocationsFrom(folderList).Except(uncPathes));
 
             var faildRestoreNetConnections = new List<string>();
 
@@ -116,9 +117,9 @@ namespace DorbeVex.Api
                     // path is under net
                     foreach (string failedNetConnection in failedNetConnections)
                     {
-                        // Case-insensitive prefix match, since UNC server and share names are
-                        // case-insensitive.
-                        if (path.StartsWith(failedNetConnection, StringComparison.OrdinalIgnoreCase))
+                        // The path's share root, found as the prompt found it, is compared without
+                        // case, since UNC server and share names are case-insensitive.
+                        if (string.Equals(Path.GetPathRoot(path), failedNetConnection, StringComparison.OrdinalIgnoreCase))
                         {
                             // exclude
                             pathes.Remove(path);

@@ -120,6 +120,15 @@ namespace DorbeVex.Tests.Api
             Assert.Equal(300, Saved("share@example.com"));
         }
 
+        [Fact]
+        public void ACancelledShareLeavesAShareWhoseNameItBegins()
+        {
+            var paths = new List<string> { @"\\server\share2\b.txt" };
+            typeof(RightClick).GetMethod("ExcludeNetFilesAndFolders", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { new List<string> { @"\\server\share" }, paths });
+            Assert.Equal(new[] { @"\\server\share2\b.txt" }, paths);
+        }
+
         public void Dispose()
         {
             Directory.Delete(folder, true);

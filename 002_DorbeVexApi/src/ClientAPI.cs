@@ -177,6 +177,7 @@ namespace DorbeVex.Api
             catch (Exception exception)
             {
                 log.Error(exception);
+                account = null;
                 return ResultCode.UnexpectedError;
             }
 

@@ -78,7 +78,7 @@ namespace DorbeVex.SAgent
 
                 // Every two minutes, connected monitors whose channel is no longer Opened are
                 // dropped, and the rest are pinged; one whose Ping fails because its channel is gone
-                // is dropped too.
+                // is dropped too, and any other Ping failure is logged.
                 timerMonitorsPinging = new Timer(o =>
                                                     {
                                                         lock (_syncRoot)
@@ -103,6 +103,11 @@ namespace DorbeVex.SAgent
                                                                 {
                                                                     _syncedMonitors.Remove(monitor);
                                                                     Log.Info("A monitor whose channel is gone has been removed: {Reason}", ex.Message);
+                                                                    continue;
+                                                                }
+                                                                catch (Exception ex)
+                                                                {
+                                                                    Log.Error(ex);
                                                                     continue;
                                                                 }
                                                                 Log.Debug("Ping monitor #{MonitorIndex}", i);
@@ -217,8 +222,9 @@ namespace DorbeVex.SAgent
                 _backupRequests.Enqueue(backupRequest);
                 SendMessageAndLog(String.Format(Resources.BackupRequestCreated, backupRequest.BackupType, backupRequest.Credentials.Name));
                 // Only the first caller while the agent is idle becomes the processing thread.
-                // Later callers just enqueue and return at once.
-                if (_agentStatus == AgentStatus.Running)
+                // Later callers, also while it is paused or canceling, just enqueue and return at
+                // once.
+                if (_agentStatus != AgentStatus.Idle)
                 {
                     //previous backup is running
                     return;
@@ -237,7 +243,7 @@ namespace DorbeVex.SAgent
                     lock (_syncRoot)
                     {
                         // A cancel stops the loop with requests still queued. Those requests stay
-                        // in the queue for the next call that finds the agent not Running.
+                        // in the queue for the next call that finds the agent Idle.
                         if (_backupRequests.Count == 0 || _agentStatus == AgentStatus.Cancel)
                         {
                             return;
@@ -316,8 +322,9 @@ namespace DorbeVex.SAgent
             }
             finally
             {
-                // The status is reset to Idle whichever way the loop exits, including on an
-                // exception, so the next enqueue starts processing again.
+                // The status is reset to Idle and a pause is lifted whichever way the loop exits,
+                // including on an exception, so the next enqueue starts processing again.
+                _stopEvent.Set();
                 SetAgentStatus(AgentStatus.Idle);
             }
         }
@@ -385,6 +392,7 @@ namespace DorbeVex.SAgent
             {
                 timerWaitingStart.Dispose();
             }
+            _passBackupRequest = false;
 
             // A default DateTime means the request has no end time, so no timer is started.
             if (request.EndTime != new DateTime())
@@ -746,6 +754,7 @@ namespace DorbeVex.SAgent
         {
             // SystemState is checked after AllDisk and replaces it rather than being combined.
             // Smart is OR-ed onto whichever of the two was set.
+            backupOption = BackupOption.None;
             if (backupType.Has(BackupType.AllDisk))
             {
                 backupOption = BackupOption.AllDrive;
@@ -760,8 +769,6 @@ namespace DorbeVex.SAgent
             }
             Log.Info("Backup option: {Option}.", backupOption);
 
-            // The field is never reset between runs, so a value left by an earlier request can
-            // carry over into this check.
             if (backupOption == BackupOption.None)
             {
                 var message = "No BackupType specified. Nothing will be backup!";
@@ -1208,8 +1215,8 @@ namespace DorbeVex.SAgent
             _stopEvent.WaitOne();
 
             // A due end-time timer cancels the running backup at the next package boundary, so an
-            // upload that has already started is never interrupted. The flag is never cleared
-            // here, so every later upload also cancels.
+            // upload that has already started is never interrupted. The flag is cleared when the
+            // next request starts.
             if (_passBackupRequest)
             {
                 CancelBackup();

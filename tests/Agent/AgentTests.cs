@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.ServiceModel;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using DorbeVex.Client.Library.Core;
 using DorbeVex.Client.Library.Core.User;
 using DorbeVex.Client.Library.Repositories;
@@ -108,6 +111,125 @@ namespace DorbeVex.Tests.Backup
                 Assert.Equal(1, served.MonitorsCount);
                 agent.EnqueueBackupRequest(expired, AgentFixture.OnlineBackup, DateTime.Now.AddDays(-2));
                 monitor.UntilIdle(2);
+            }
+        }
+
+        [Fact]
+        public void ALaterRequestTakesNothingOverFromAnEarlierOne()
+        {
+            using (var fixture = new AgentFixture())
+            {
+                string file = fixture.File("one.txt", 100);
+                OnlineBackupRepository.Save(fixture.Login, new List<string> { file }, new List<string>());
+                var agent = new Agent();
+                var monitor = new Monitor();
+                agent.Connect(monitor);
+                agent.EnqueueBackupRequest(fixture.Credentials, AgentFixture.OnlineBackup);
+                File.AppendAllText(file, "changed");
+                File.SetLastWriteTime(file, DateTime.Now.AddMinutes(1));
+
+                // A request of no backup type backs up nothing, and its end time passes after it.
+                agent.EnqueueBackupRequest(fixture.Credentials, BackupType.Online, DateTime.Now.AddSeconds(2));
+                Assert.Single(fixture.Versions());
+                Monitor.Until(() => monitor.Said("was come"));
+
+                agent.EnqueueBackupRequest(fixture.Credentials, AgentFixture.OnlineBackup);
+                Assert.DoesNotContain(AgentStatus.Cancel, monitor.Statuses);
+                Assert.Equal(2, fixture.Versions().Count);
+            }
+        }
+
+        [Fact]
+        public void ARequestWhilePausedOrCancelingWaitsInTheQueue()
+        {
+            using (var fixture = new AgentFixture())
+            {
+                OnlineBackupRepository.Save(fixture.Login, new List<string> { fixture.File("one.txt", 100) }, new List<string>());
+                var agent = new HeldAgent();
+                var monitor = new Monitor();
+                agent.Connect(monitor);
+                Task first = Task.Run(() => agent.EnqueueBackupRequest(fixture.Credentials, AgentFixture.OnlineBackup));
+                Assert.True(agent.Held.Wait(60000));
+
+                agent.PauseBackup();
+                Assert.True(Task.Run(() => agent.EnqueueBackupRequest(fixture.Credentials, AgentFixture.OnlineBackup)).Wait(10000));
+                Assert.Equal(AgentStatus.Paused, agent.GetStatus());
+                agent.CancelBackup();
+                agent.EnqueueBackupRequest(fixture.Credentials, AgentFixture.OnlineBackup);
+                Assert.Equal(AgentStatus.Cancel, agent.GetStatus());
+
+                agent.Release.Set();
+                Assert.True(first.Wait(60000));
+                Assert.Equal(new[] { AgentStatus.Running, AgentStatus.Paused, AgentStatus.Cancel, AgentStatus.Idle }, monitor.Statuses);
+            }
+        }
+
+        [Fact]
+        public void APauseAtTheEndOfARunDoesNotHoldTheNext()
+        {
+            using (var fixture = new AgentFixture())
+            {
+                OnlineBackupRepository.Save(fixture.Login, new List<string> { fixture.File("one.txt", 100) }, new List<string>());
+                var agent = new HeldAgent { PauseAfterUpload = true };
+                var monitor = new Monitor();
+                agent.Connect(monitor);
+                agent.Release.Set();
+                agent.EnqueueBackupRequest(fixture.Credentials, AgentFixture.OnlineBackup);
+                agent.PauseAfterUpload = false;
+
+                Assert.True(Task.Run(() => agent.EnqueueBackupRequest(fixture.Credentials, AgentFixture.OnlineBackup)).Wait(60000));
+                Assert.Equal(new[] { AgentStatus.Running, AgentStatus.Paused, AgentStatus.Idle, AgentStatus.Running, AgentStatus.Idle }, monitor.Statuses);
+            }
+        }
+
+        [Fact]
+        public void KeepsPingingWhenAMonitorsPingFails()
+        {
+            var agent = new Agent();
+            var next = new PingMonitor();
+            agent.Connect(new PingMonitor { Fails = true });
+            agent.Connect(next);
+            var timer = (Timer)typeof(Agent).GetField("timerMonitorsPinging", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(agent);
+            timer.Change(0, Timeout.Infinite);
+            Monitor.Until(() => next.Pings > 0);
+            Assert.Equal(2, agent.MonitorsCount);
+        }
+
+        /// <summary>
+        /// An agent that holds its first package until released, and can pause itself after each.
+        /// </summary>
+        private sealed class HeldAgent : Agent
+        {
+            public readonly ManualResetEventSlim Held = new ManualResetEventSlim(), Release = new ManualResetEventSlim();
+            public bool PauseAfterUpload;
+
+            protected override bool AssemblePackageAndUpload(IList<DataUnit> backupsetFiles)
+            {
+                Held.Set();
+                Release.Wait();
+                bool uploaded = base.AssemblePackageAndUpload(backupsetFiles);
+                if (PauseAfterUpload)
+                    PauseBackup();
+                return uploaded;
+            }
+        }
+
+        private sealed class PingMonitor : IAgentMonitor
+        {
+            public bool Fails;
+            public int Pings;
+
+            public void Progress(string file, long current, long total, string status) { }
+
+            public void Notify(MessageType messageType, string message) { }
+
+            public void StatusChanged(AgentStatus status) { }
+
+            public void Ping()
+            {
+                if (Fails)
+                    throw new FaultException("The monitor failed.");
+                Pings++;
             }
         }
 

@@ -90,9 +90,9 @@ namespace DorbeVex.SAgent
                                                                 if (commObj != null && commObj.State != CommunicationState.Opened)
                                                                 {
                                                                     // Removing at index i shifts the next monitor into
-                                                                    // slot i, and the loop then increments past it. That
-                                                                    // monitor is skipped until the next tick.
+                                                                    // slot i, so i is stepped back to ping it on this tick.
                                                                     _syncedMonitors.Remove(monitor);
+                                                                    i--;
                                                                     continue;
                                                                 }
                                                                 try
@@ -102,6 +102,7 @@ namespace DorbeVex.SAgent
                                                                 catch (Exception ex) when (MonitorList.Gone(ex))
                                                                 {
                                                                     _syncedMonitors.Remove(monitor);
+                                                                    i--;
                                                                     Log.Info("A monitor whose channel is gone has been removed: {Reason}", ex.Message);
                                                                     continue;
                                                                 }
@@ -249,6 +250,7 @@ namespace DorbeVex.SAgent
                             return;
                         }
                         request = _backupRequests.Peek();
+                        cloud = null;
                     }
 
                     // An expired request is not run, but it is still dequeued below.
@@ -304,11 +306,7 @@ namespace DorbeVex.SAgent
                             }
                             finally
                             {
-                                // This uses the method parameter backupType, not
-                                // request.BackupType. The e-mail report describes the backup type
-                                // passed to this call even when a later queued request is being
-                                // processed.
-                                SaveResults(account, accumulator, cm, backupType);
+                                SaveResults(account, accumulator, cm, request.BackupType);
                                 cm.Stop();
                             }
                         }
@@ -408,7 +406,7 @@ namespace DorbeVex.SAgent
 
         private void OnBackupRequestTimeIsCome(Credentials credentials, BackupType backupType)
         {
-            SendMessageAndLog("Backup timer event for {Account}[{Action}].", MessageType.Info);
+            SendMessageAndLog(String.Format("Backup timer event for {0}[{1}].", credentials.Name, backupType), MessageType.Info);
             SendMessageAndLog(String.Format("Backup request time [{0}, {1}] was come.", backupType, credentials.Name), MessageType.Info);
             // This only sets a flag. The next package upload sees the flag and cancels the backup.
             _passBackupRequest = true;

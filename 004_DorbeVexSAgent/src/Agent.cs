@@ -78,7 +78,7 @@ namespace DorbeVex.SAgent
 
                 // Every two minutes, connected monitors whose channel is no longer Opened are
                 // dropped, and the rest are pinged; one whose Ping fails because its channel is gone
-                // is dropped too.
+                // is dropped too, and any other Ping failure is logged.
                 timerMonitorsPinging = new Timer(o =>
                                                     {
                                                         lock (_syncRoot)
@@ -90,9 +90,9 @@ namespace DorbeVex.SAgent
                                                                 if (commObj != null && commObj.State != CommunicationState.Opened)
                                                                 {
                                                                     // Removing at index i shifts the next monitor into
-                                                                    // slot i, and the loop then increments past it. That
-                                                                    // monitor is skipped until the next tick.
+                                                                    // slot i, so i is stepped back to ping it on this tick.
                                                                     _syncedMonitors.Remove(monitor);
+                                                                    i--;
                                                                     continue;
                                                                 }
                                                                 try
@@ -102,7 +102,13 @@ namespace DorbeVex.SAgent
                                                                 catch (Exception ex) when (MonitorList.Gone(ex))
                                                                 {
                                                                     _syncedMonitors.Remove(monitor);
+                                                                    i--;
                                                                     Log.Info("A monitor whose channel is gone has been removed: {Reason}", ex.Message);
+                                                                    continue;
+                                                                }
+                                                                catch (Exception ex)
+                                                                {
+                                                                    Log.Error(ex);
                                                                     continue;
                                                                 }
                                                                 Log.Debug("Ping monitor #{MonitorIndex}", i);
@@ -217,8 +223,9 @@ namespace DorbeVex.SAgent
                 _backupRequests.Enqueue(backupRequest);
                 SendMessageAndLog(String.Format(Resources.BackupRequestCreated, backupRequest.BackupType, backupRequest.Credentials.Name));
                 // Only the first caller while the agent is idle becomes the processing thread.
-                // Later callers just enqueue and return at once.
-                if (_agentStatus == AgentStatus.Running)
+                // Later callers, also while it is paused or canceling, just enqueue and return at
+                // once.
+                if (_agentStatus != AgentStatus.Idle)
                 {
                     //previous backup is running
                     return;
@@ -237,12 +244,13 @@ namespace DorbeVex.SAgent
                     lock (_syncRoot)
                     {
                         // A cancel stops the loop with requests still queued. Those requests stay
-                        // in the queue for the next call that finds the agent not Running.
+                        // in the queue for the next call that finds the agent Idle.
                         if (_backupRequests.Count == 0 || _agentStatus == AgentStatus.Cancel)
                         {
                             return;
                         }
                         request = _backupRequests.Peek();
+                        cloud = null;
                     }
 
                     // An expired request is not run, but it is still dequeued below.
@@ -298,11 +306,7 @@ namespace DorbeVex.SAgent
                             }
                             finally
                             {
-                                // This uses the method parameter backupType, not
-                                // request.BackupType. The e-mail report describes the backup type
-                                // passed to this call even when a later queued request is being
-                                // processed.
-                                SaveResults(account, accumulator, cm, backupType);
+                                SaveResults(account, accumulator, cm, request.BackupType);
                                 cm.Stop();
                             }
                         }
@@ -316,8 +320,9 @@ namespace DorbeVex.SAgent
             }
             finally
             {
-                // The status is reset to Idle whichever way the loop exits, including on an
-                // exception, so the next enqueue starts processing again.
+                // The status is reset to Idle and a pause is lifted whichever way the loop exits,
+                // including on an exception, so the next enqueue starts processing again.
+                _stopEvent.Set();
                 SetAgentStatus(AgentStatus.Idle);
             }
         }
@@ -385,6 +390,7 @@ namespace DorbeVex.SAgent
             {
                 timerWaitingStart.Dispose();
             }
+            _passBackupRequest = false;
 
             // A default DateTime means the request has no end time, so no timer is started.
             if (request.EndTime != new DateTime())
@@ -400,7 +406,7 @@ namespace DorbeVex.SAgent
 
         private void OnBackupRequestTimeIsCome(Credentials credentials, BackupType backupType)
         {
-            SendMessageAndLog("Backup timer event for {Account}[{Action}].", MessageType.Info);
+            SendMessageAndLog(String.Format("Backup timer event for {0}[{1}].", credentials.Name, backupType), MessageType.Info);
             SendMessageAndLog(String.Format("Backup request time [{0}, {1}] was come.", backupType, credentials.Name), MessageType.Info);
             // This only sets a flag. The next package upload sees the flag and cancels the backup.
             _passBackupRequest = true;
@@ -746,6 +752,7 @@ namespace DorbeVex.SAgent
         {
             // SystemState is checked after AllDisk and replaces it rather than being combined.
             // Smart is OR-ed onto whichever of the two was set.
+            backupOption = BackupOption.None;
             if (backupType.Has(BackupType.AllDisk))
             {
                 backupOption = BackupOption.AllDrive;
@@ -760,8 +767,6 @@ namespace DorbeVex.SAgent
             }
             Log.Info("Backup option: {Option}.", backupOption);
 
-            // The field is never reset between runs, so a value left by an earlier request can
-            // carry over into this check.
             if (backupOption == BackupOption.None)
             {
                 var message = "No BackupType specified. Nothing will be backup!";
@@ -1208,8 +1213,8 @@ namespace DorbeVex.SAgent
             _stopEvent.WaitOne();
 
             // A due end-time timer cancels the running backup at the next package boundary, so an
-            // upload that has already started is never interrupted. The flag is never cleared
-            // here, so every later upload also cancels.
+            // upload that has already started is never interrupted. The flag is cleared when the
+            // next request starts.
             if (_passBackupRequest)
             {
                 CancelBackup();

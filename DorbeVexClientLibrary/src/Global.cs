@@ -1,5 +1,6 @@
 using System;
 using System.ServiceModel;
+using System.Threading;
 using DorbeVex.Client.Library.Core.User;
 using DorbeVex.Client.Library.Repositories;
 using DorbeVex.Common;
@@ -55,9 +56,14 @@ namespace DorbeVex.Client.Library
     public class WebService<T> : IDisposable where T : class
     {
         private readonly ChannelFactory<T> factory;
+        // Mono's HTTP client can post a call's completion to the calling thread's synchronization
+        // context, and a window's thread, blocked in that call, then waits until the call times out:
+        // the calls run without it until Dispose.
+        private readonly SynchronizationContext context = SynchronizationContext.Current;
 
         public WebService(string url)
         {
+            SynchronizationContext.SetSynchronizationContext(null);
             var binding = new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue };
             if (url.StartsWith("https:", StringComparison.OrdinalIgnoreCase))
                 binding.Security.Mode = BasicHttpSecurityMode.Transport;
@@ -78,6 +84,10 @@ namespace DorbeVex.Client.Library
             {
                 ((ICommunicationObject)Channel).Abort();
                 factory.Abort();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
             }
         }
     }

@@ -87,13 +87,21 @@ namespace DorbeVex.Tests.Api
                 string file = fixture.File("one.txt", 100);
                 fixture.File("me/someone/docs/two.txt", 200);
                 string[] errorFiles, errorFolders;
+                string profile = Environment.GetEnvironmentVariable("USERPROFILE"), user = Environment.GetEnvironmentVariable("USERNAME");
                 Environment.SetEnvironmentVariable("USERPROFILE", Path.Combine(fixture.Folder, "me", "Me"));
                 Environment.SetEnvironmentVariable("USERNAME", "me");
-
-                Assert.Equal(ResultCode.FileOrFolderDoesNotExistOrAccessDenied, api.ProtectFilesOrFolders(new[] { file }, new[] { "%someone/docs" }, out errorFiles, out errorFolders));
-                Assert.Equal(new[] { "%someone/docs" }, errorFolders);
-                Assert.Equal(ResultCode.Success, api.ProtectFilesOrFolders(new[] { file }, new[] { "%someone%/docs" }, out errorFiles, out errorFolders));
-                Assert.Equal(300, BackupsetRepository.BackupsetSize(fixture.Login, BackupOption.Everything));
+                try
+                {
+                    Assert.Equal(ResultCode.FileOrFolderDoesNotExistOrAccessDenied, api.ProtectFilesOrFolders(new[] { file }, new[] { "%someone/docs" }, out errorFiles, out errorFolders));
+                    Assert.Equal(new[] { "%someone/docs" }, errorFolders);
+                    Assert.Equal(ResultCode.Success, api.ProtectFilesOrFolders(new[] { file }, new[] { "%someone%/docs" }, out errorFiles, out errorFolders));
+                    Assert.Equal(300, BackupsetRepository.BackupsetSize(fixture.Login, BackupOption.Everything));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("USERPROFILE", profile);
+                    Environment.SetEnvironmentVariable("USERNAME", user);
+                }
             }
         }
 

@@ -10,8 +10,8 @@ static class Startup
     private static MouseEventHandler mouseHandler;
 
     private static EventHandler clickHandler;
-    private static readonly Mutex singleInstanceMutex = new Mutex(true, ("88D11AB0-49C9-4923-AB82-3DB94754EA7A"));
-    internal static readonly ILog Log = LogManager.GetLog(("Main"));
+    private static readonly Mutex singleInstanceMutex = new Mutex(true, "88D11AB0-49C9-4923-AB82-3DB94754EA7A");
+    internal static readonly ILog Log = LogManager.GetLog("Main");
 
     private static readonly IContainer components = new Container();
 
@@ -47,10 +47,9 @@ public sealed class UpdateInfo
 
     public UpdateInfo(Version version, string eulaUrl)
     {
-        var flag = string.IsNullOrEmpty(eulaUrl);
-        if (flag)
+        if (string.IsNullOrEmpty(eulaUrl))
         {
-            throw new ArgumentNullException(("eulaUrl"));
+            throw new ArgumentNullException("eulaUrl");
         }
 
         this.version = version;

@@ -347,13 +347,13 @@ namespace DorbeVex.SAgent
                     // Uncommitted files returned from the first upload get a second pass: their
                     // baselines are re-cached and uploaded as new full files, which gives the
                     // server a new signature base.
-                    List<CloudFile> deltaBaseFiles = bestFiles.FindAll(x => !x.IsCommited);
+                    List<CloudFile> deltaBaseFiles = bestFiles.FindAll(x => !x.IsCommitted);
 
                     if (deltaBaseFiles.Count > 0)
                     {
                         List<CloudFile> filesUploadedBaseline = UploadBaselineSignatures(progress, deltaBaseFiles);
 
-                        actualFileSize += filesUploadedBaseline.Where(x => x.IsCommited).Sum(x => x.Size);
+                        actualFileSize += filesUploadedBaseline.Where(x => x.IsCommitted).Sum(x => x.Size);
 
                         UpdateCache(cachedFilesToProcess, filesUploadedBaseline, progress);
                     }
@@ -363,7 +363,7 @@ namespace DorbeVex.SAgent
                     // including those from the baseline pass.
                     originalFileSize += bestFiles.Where(x => x.Baseline != null).Sum(x => x.Baseline.Size);
 
-                    actualFileSize += bestFiles.Where(x => x.IsCommited).Sum(x => x.Size);
+                    actualFileSize += bestFiles.Where(x => x.IsCommitted).Sum(x => x.Size);
 
                     int filesUploadedCount = bestFiles.Count;
 
@@ -463,7 +463,7 @@ namespace DorbeVex.SAgent
                 // only if it belongs to this run's cached files and has a cache path. Otherwise
                 // its cache entry is removed, so a later delta is not built from a copy the server
                 // never received.
-                if (cloudFile.IsCommited && cloudFile.IsBaseline)
+                if (cloudFile.IsCommitted && cloudFile.IsBaseline)
                 {
                     var backupsetFile = cloudFile.Baseline as BackupsetFile;
 

@@ -60,18 +60,18 @@ namespace DorbeVex.SAgent
         /// <summary>
         /// Crc-32 sum of written data
         /// </summary>
-        string storageKey;
+        string writtenCrc;
         /// <summary>
-        /// <see cref="IsCommited"/>
+        /// <see cref="IsCommitted"/>
         /// </summary>
-        public bool IsCommited
+        public bool IsCommitted
         {
-            get { return isCommited; }
+            get { return isCommitted; }
         }
         /// <summary>
-        /// <see cref="IsCommited"/>
+        /// <see cref="IsCommitted"/>
         /// </summary>
-        bool isCommited;
+        bool isCommitted;
         bool isDisposed;
         CloudUnitMetadata cloudUnitMetadata;
 
@@ -276,10 +276,10 @@ namespace DorbeVex.SAgent
             if (null == progress)
                 throw new ArgumentNullException("progress");
 
-            Stream gzipStream = null;
+            Stream sourceStream = null;
             try
             {
-                gzipStream = target.OpenStream();
+                sourceStream = target.OpenStream();
                 var zipPackage = packageStream as ZipOutputStream;
                 if (null != zipPackage)
                     zipPackage.PutNextEntry(Name).CompressionLevel = CompressionLevel.None;
@@ -288,7 +288,7 @@ namespace DorbeVex.SAgent
                 // A zero size from the target falls back to the opened stream's length, so the
                 // progress total is still usable.
                 if (dataSize == 0)
-                    dataSize = gzipStream.Length;
+                    dataSize = sourceStream.Length;
 
                 var encKey = account.EncKey();
                 // The cut-off is 4 GiB (0x100000000 bytes). Smaller inputs never get Zip64
@@ -299,11 +299,11 @@ namespace DorbeVex.SAgent
 
                 // The streams are layered as zip, then encryption, then this counting wrapper,
                 // then the package. The wrapper therefore sees only encrypted output, so the Size
-                // and storageKey it reports describe the encrypted bytes, not the source file.
-                using (var uploader = new SynchronzationStream(packageStream))
+                // and writtenCrc it reports describe the encrypted bytes, not the source file.
+                using (var uploader = new SynchronizationStream(packageStream))
                 {
                     // When the wrapper closes it passes the total length and CRC-32 of everything
-                    // written, which become Size and storageKey for the protect request.
+                    // written, which become Size (sent in the protect request) and writtenCrc.
                     uploader.OnClose = UserStreamClosing;
                     using (var cryptoStream = new CryptoStream(uploader,
                         new CryptoService(encKey).CreateEncryptor(), CryptoStreamMode.Write)
@@ -313,11 +313,11 @@ namespace DorbeVex.SAgent
                         {
                             zipStream.EnableZip64 = zip64;
 
-                            var file0 = zipStream.PutNextEntry(NameWithoutExtension);
-                            file0.CompressionLevel = CompressionLevel.Default;
+                            var entry = zipStream.PutNextEntry(NameWithoutExtension);
+                            entry.CompressionLevel = CompressionLevel.Default;
                             // The entry time always comes from the baseline file's path, even when
                             // the data being written is a delta.
-                            file0.ModifiedTime = System.IO.File.GetLastWriteTime(Baseline.WeakPath);
+                            entry.ModifiedTime = System.IO.File.GetLastWriteTime(Baseline.WeakPath);
 
                             const int BUFFER_SIZE = 8192;
                             byte[] buffer = new byte[BUFFER_SIZE];
@@ -334,7 +334,7 @@ namespace DorbeVex.SAgent
                             {
                                 try
                                 {
-                                    while ((read = gzipStream.Read(buffer, 0, buffer.Length)) > 0)
+                                    while ((read = sourceStream.Read(buffer, 0, buffer.Length)) > 0)
                                     {
                                         // Returning here on a package error, cancel or pause
                                         // leaves a partial entry behind. The using blocks and the
@@ -361,9 +361,9 @@ namespace DorbeVex.SAgent
                                         // The position must be read before closing, because the
                                         // reopened stream is moved to this offset so that no bytes
                                         // are written twice or skipped.
-                                        long previous = gzipStream.Position;
-                                        gzipStream.Close();
-                                        gzipStream = RestoreStream(previous, progress);
+                                        long previous = sourceStream.Position;
+                                        sourceStream.Close();
+                                        sourceStream = RestoreStream(previous, progress);
                                         networkWasLost = true;
                                     }
                                     else
@@ -383,8 +383,8 @@ namespace DorbeVex.SAgent
             }
             finally
             {
-                if (gzipStream != null)
-                    gzipStream.Close();
+                if (sourceStream != null)
+                    sourceStream.Close();
             }
 
             return true;
@@ -394,14 +394,14 @@ namespace DorbeVex.SAgent
             return !isDisposed;
         }
         /// <summary>
-        /// Called when <see cref="SynchronzationStream"/> is closed
+        /// Called when <see cref="SynchronizationStream"/> is closed
         /// </summary>
         /// <param name="length">The size of written data</param>
         /// <param name="crc">The crc-32 sum of written data</param>
         void UserStreamClosing(long length, string crc)
         {
             Size = length;
-            storageKey = crc;
+            writtenCrc = crc;
         }
 
         /// <summary>
@@ -482,7 +482,7 @@ namespace DorbeVex.SAgent
             }
             // The unit is marked committed and recorded in history only after the server accepts
             // it, so a thrown error leaves both untouched.
-            isCommited = true;
+            isCommitted = true;
             ProtectHistoryRepository.Insert(Baseline.WeakPath, Baseline.Time);
             progress.Progress(Baseline, Resources.ProtectionCommittedForFile, -1, -1);
         }
@@ -519,7 +519,7 @@ namespace DorbeVex.SAgent
                 filePath,
                 blockSize, tempFileName, packSize, clientPath,
                 lastModified,
-                isBaseline ? (int)0 : (int)1,
+                isBaseline ? 0 : 1,
                 Environment.MachineName,
                 blockSize,
                 versionId, 1,
@@ -536,7 +536,7 @@ namespace DorbeVex.SAgent
             return System.IO.Path.GetDirectoryName(target.WeakPath);
         }
 
-        sealed class SynchronzationStream : Stream
+        sealed class SynchronizationStream : Stream
         {
             /// <summary>
             /// Underlying stream
@@ -574,7 +574,7 @@ namespace DorbeVex.SAgent
             /// Creates stream wrapper
             /// </summary>
             /// <param name="stream">Underlying stream</param>
-            public SynchronzationStream(System.IO.Stream stream)
+            public SynchronizationStream(System.IO.Stream stream)
             {
                 OnClose = OnClientStreamClose;
                 this.clientStream = stream;

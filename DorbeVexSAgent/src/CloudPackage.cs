@@ -36,11 +36,11 @@ namespace DorbeVex.SAgent
     private string crc32;
     protected CloudFile currentCloudFile;
     private bool isDeleted;
-    private bool isExists;
+    private bool isProtectRequested;
     private bool isUploadCompleted;
     private CloudUnitMetadata meta;
-    private bool running;
-    private bool interrupted;
+    private bool canceled;
+    private bool paused;
     private BatcherController batcherController;
 
     private readonly Dictionary<CloudFile, Exception> failedFiles = new Dictionary<CloudFile, Exception>();
@@ -59,7 +59,7 @@ namespace DorbeVex.SAgent
 
     private static readonly ILog log = LogManager.GetLog(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-    private CloudUnitMetadata cloudPackageMeta
+    private CloudUnitMetadata CloudPackageMeta
     {
       get
       {
@@ -146,14 +146,14 @@ namespace DorbeVex.SAgent
     }
 
     /// <summary>
-    /// running is set only by Cancel, so it marks cancellation.
+    /// canceled is set only by Cancel.
     /// </summary>
     public bool IsCanceled
     {
       [System.Diagnostics.DebuggerStepThrough]
       get
       {
-        return this.running;
+        return this.canceled;
       }
     }
 
@@ -162,7 +162,7 @@ namespace DorbeVex.SAgent
       [System.Diagnostics.DebuggerStepThrough]
       get
       {
-        return this.interrupted;
+        return this.paused;
       }
     }
 
@@ -171,23 +171,23 @@ namespace DorbeVex.SAgent
     /// </summary>
     public void Resume()
     {
-      if (this.running)
+      if (this.canceled)
       {
         throw new InvalidOperationException("The container has been canceled and can not be resumed.");
       }
 
-      this.interrupted = false;
+      this.paused = false;
       this.pauseEvent.Set();
     }
 
     public void Pause()
     {
-      if (this.running)
+      if (this.canceled)
       {
         throw new InvalidOperationException("The container has been canceled and can not be paused.");
       }
 
-      this.interrupted = true;
+      this.paused = true;
       this.pauseEvent.Reset();
     }
 
@@ -196,8 +196,8 @@ namespace DorbeVex.SAgent
     /// </summary>
     public void Cancel()
     {
-      this.running = true;
-      this.interrupted = false;
+      this.canceled = true;
+      this.paused = false;
       this.pauseEvent.Set();
     }
 
@@ -235,7 +235,7 @@ namespace DorbeVex.SAgent
       this.account = cloud.Account;
       this.name = cloud.Account.Login + BackupPackage.Extension + Guid.NewGuid().ToString("N");
       this.meta = null;
-      this.isExists = false;
+      this.isProtectRequested = false;
       this.isUploadCompleted = false;
       this.isDeleted = false;
       this.path = null;
@@ -246,7 +246,7 @@ namespace DorbeVex.SAgent
       }
 
       List<CloudFile> uploaded = new List<CloudFile>();
-      DataUnit progressWeakSubscriber = null;
+      DataUnit currentTarget = null;
       try
       {
         CloudStream cloudStreamPackage = this.GetCloudStream();
@@ -263,13 +263,13 @@ namespace DorbeVex.SAgent
             // wait for resume from the current System.Threading thread
             this.pauseEvent.WaitOne();
 
-            if (this.IsUploadLocationChanged() || this.Failed || this.running)
+            if (this.IsUploadLocationChanged() || this.Failed || this.canceled)
             {
               break;
             }
 
             this.currentCloudFile = this.GetNewCloudFile(backupsetFile);
-            progressWeakSubscriber = this.StrongToWeakDataUnit();
+            currentTarget = this.StrongToWeakDataUnit();
 
             try
             {
@@ -287,10 +287,10 @@ namespace DorbeVex.SAgent
             }
           }
 
-          progressWeakSubscriber = null;
+          currentTarget = null;
         }
 
-        if (this.Failed || this.running)
+        if (this.Failed || this.canceled)
         {
           return new List<CloudFile>();
         }
@@ -314,7 +314,7 @@ namespace DorbeVex.SAgent
         }
 
         // Target is the file being written when the error happened, otherwise the package itself.
-        throw new CloudPackageException(e, progressWeakSubscriber ?? this);
+        throw new CloudPackageException(e, currentTarget ?? this);
       }
 
       return uploaded;
@@ -331,7 +331,7 @@ namespace DorbeVex.SAgent
         this.pauseEvent.WaitOne();
 
         // if was canceled than return from method
-        if (this.running)
+        if (this.canceled)
         {
           return;
         }
@@ -353,7 +353,7 @@ namespace DorbeVex.SAgent
         // wait for resume from the current System.Threading thread
         this.pauseEvent.WaitOne();
 
-        if (this.running)
+        if (this.canceled)
         {
           break;
         }
@@ -414,7 +414,7 @@ namespace DorbeVex.SAgent
 
     private DataUnit StrongToWeakDataUnit()
     {
-      return this.currentCloudFile == null ? (DataUnit)this : this.currentCloudFile.Baseline;
+      return this.currentCloudFile == null ? this : this.currentCloudFile.Baseline;
     }
 
     private string CurrentName
@@ -436,12 +436,12 @@ namespace DorbeVex.SAgent
     }
 
     /// <summary>
-    /// Runs once per upload. isExists is cleared by Upload and set only after the server reports
+    /// Runs once per upload. isProtectRequested is cleared by Upload and set only after the server reports
     /// success.
     /// </summary>
     private void RequestBackendProtect(long lengthToProtect)
     {
-      if (this.isExists)
+      if (this.isProtectRequested)
       {
         return;
       }
@@ -456,12 +456,12 @@ namespace DorbeVex.SAgent
         }
       }
 
-      this.isExists = true;
+      this.isProtectRequested = true;
     }
 
     private HttpWebRequest CreateUploadAsPackageRequest()
     {
-      CloudUnitMetadata meta = this.HasMoreThanOneFile ? this.cloudPackageMeta : this.currentCloudFile.GetCloudUnitMetadata();
+      CloudUnitMetadata meta = this.HasMoreThanOneFile ? this.CloudPackageMeta : this.currentCloudFile.GetCloudUnitMetadata();
 
       HttpWebRequest request = this.CreateWebRequest();
       request.Proxy = InternetSettings.Instance.WebProxy();
@@ -489,7 +489,7 @@ namespace DorbeVex.SAgent
         throw new ArgumentException("Stream write can not occur from negative length");
       }
 
-      CloudUnitMetadata meta = this.HasMoreThanOneFile ? this.cloudPackageMeta : this.currentCloudFile.GetCloudUnitMetadata();
+      CloudUnitMetadata meta = this.HasMoreThanOneFile ? this.CloudPackageMeta : this.currentCloudFile.GetCloudUnitMetadata();
 
       HttpWebRequest request = this.CreateWebRequest();
       request.Method = "POST";
@@ -536,7 +536,7 @@ namespace DorbeVex.SAgent
 
       using (var response = this.CreateUploadAsPackageRequest().GetResponse())
       {
-        if (!response.IsSuccessfull())
+        if (!response.IsSuccessful())
         {
           throw CloudException.FromWebResponse(response);
         }

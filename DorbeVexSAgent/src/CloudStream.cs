@@ -219,7 +219,7 @@ namespace DorbeVex.SAgent
 
         using (var response = request.GetResponse())
         {
-          if (!response.IsSuccessfull())
+          if (!response.IsSuccessful())
           {
             this.ex = CloudException.FromWebResponse(response);
           }

@@ -7,14 +7,14 @@ namespace DorbeVex.SAgent
     /// <summary>
     /// Null counts as failure.
     /// </summary>
-    public static bool IsSuccessfull(this WebResponse wr)
+    public static bool IsSuccessful(this WebResponse response)
     {
-      if (wr == null)
+      if (response == null)
         return false;
 
       int status;
       // A missing or non-numeric Status header parses to 0, which counts as failure.
-      int.TryParse(wr.Headers["Status"], out status);
+      int.TryParse(response.Headers["Status"], out status);
 
       return !(status == 0);
     }

@@ -21,7 +21,7 @@ namespace DorbeVex.SAgent
     public Action<string> ProgressMessage;
     private BatcherController batcherController;
     private DorbeVex.Client.Library.CRC32 crc32 = null;
-    CloudException ex;
+    CloudException lastError;
     protected InternetConnection internetConnection;
     private long length;
     private bool needExitSendingLoop = false;
@@ -149,7 +149,7 @@ namespace DorbeVex.SAgent
         byte[] chunk = batcher.Tail;
         if (chunk != null)
         {
-          ex = null;
+          lastError = null;
           while (this.batcher.Size > 0 && !SendPacket(chunk))
           {
             if (needExitSendingLoop || batcherController.Failed)
@@ -158,8 +158,8 @@ namespace DorbeVex.SAgent
             }
             WaitForConnection();
             new Net().ReConnectNetworkDrives();
-            this.ex = SendFailed(chunk);
-            if (!CheckExceptionForOkToCommit(this.ex))
+            this.lastError = SendFailed(chunk);
+            if (!CheckExceptionForOkToCommit(this.lastError))
             {
               return;
             }
@@ -173,7 +173,7 @@ namespace DorbeVex.SAgent
       // A stored non-warning error blocks further writes unless the loop is already exiting for a
       // restart.
       if (!OkToSend())
-        throw new CloudException("Error found in write to stream. See inner exception for details.", ex);
+        throw new CloudException("Error found in write to stream. See inner exception for details.", lastError);
       if (needExitSendingLoop || this.batcherController.Failed)
         return;
 
@@ -194,8 +194,8 @@ namespace DorbeVex.SAgent
         this.WaitForConnection();
         new Net().ReConnectNetworkDrives();
         // SendFailed may itself dequeue the packet if the server already has it.
-        this.ex = this.SendFailed(packet);
-        if (!this.CheckExceptionForOkToCommit(this.ex))
+        this.lastError = this.SendFailed(packet);
+        if (!this.CheckExceptionForOkToCommit(this.lastError))
           return;
         this.batcherController.Fail();
       }
@@ -206,7 +206,7 @@ namespace DorbeVex.SAgent
     /// </summary>
     private bool OkToSend()
     {
-      return (this.ex == null || this.ex.IsWarning) || this.needExitSendingLoop;
+      return (this.lastError == null || this.lastError.IsWarning) || this.needExitSendingLoop;
     }
 
     private bool SendPacket(byte[] packet)
@@ -221,13 +221,13 @@ namespace DorbeVex.SAgent
         {
           if (!response.IsSuccessful())
           {
-            this.ex = CloudException.FromWebResponse(response);
+            this.lastError = CloudException.FromWebResponse(response);
           }
           else
           {
             long length;
             long.TryParse(response.Headers[UploadServiceHeader.Length], out length);
-            this.ex = this.CheckSumResponseFor(packet, response.Headers[UploadServiceHeader.Crc32], length);
+            this.lastError = this.CheckSumResponseFor(packet, response.Headers[UploadServiceHeader.Crc32], length);
           }
         }
       }
@@ -239,7 +239,7 @@ namespace DorbeVex.SAgent
 
       // Exceptions thrown by the request are treated as a lost send (false). Mismatches reported
       // by the server go through the same check as retries.
-      return this.CheckExceptionForOkToCommit(this.ex);
+      return this.CheckExceptionForOkToCommit(this.lastError);
     }
 
     /// <summary>
@@ -339,7 +339,7 @@ namespace DorbeVex.SAgent
     private CloudException CheckSumResponseFor(byte[] packet, string crc32, long serverLength)
     {
       this.Crc32.ContinueCrc(packet, packet.Length);
-      this.length += (long)packet.Length;
+      this.length += packet.Length;
       if (this.length != serverLength)
       {
         return CloudException.SizeMismatch(this.length, serverLength, this.cloudPackage.Path, packet.Length);

@@ -271,15 +271,15 @@ namespace DorbeVex.SAgent
                         {
                             cachedFilesToProcess.Add(file);
 
-                            string cachePath, signaturePath;
+                            string cachePath, cloudPk;
 
-                            bool status2 = cacheRepository.TryLoadCachedPath(filePath, out cachePath, out signaturePath);
+                            bool cacheUsable = cacheRepository.TryLoadCachedPath(filePath, out cachePath, out cloudPk);
 
-                            if (status2)
+                            if (cacheUsable)
                             {
                                 progress.Progress(file, Messages.DeltaStatus, -1, -1);
 
-                                deltaFile = DeltaHelper.GetDelta(file, Account, cachePath, signaturePath);
+                                deltaFile = DeltaHelper.GetDelta(file, Account, cachePath, cloudPk);
 
                                 // The delta is added before the null check, so deltaFiles may hold
                                 // null entries, and CleanupDeltas in the finally block receives
@@ -288,11 +288,11 @@ namespace DorbeVex.SAgent
 
                                 if (deltaFile == null)
                                 {
-                                    status2 = false;
+                                    cacheUsable = false;
                                 }
                             }
 
-                            if (!status2)
+                            if (!cacheUsable)
                             {
                                 cacheRepository.CreateCache(this, file);
                             }
@@ -342,12 +342,12 @@ namespace DorbeVex.SAgent
 
                 try
                 {
-                    List<CloudFile> bestFiles = UploadFiles(progress);
+                    List<CloudFile> uploadedFiles = UploadFiles(progress);
 
                     // Uncommitted files returned from the first upload get a second pass: their
                     // baselines are re-cached and uploaded as new full files, which gives the
                     // server a new signature base.
-                    List<CloudFile> deltaBaseFiles = bestFiles.FindAll(x => !x.IsCommitted);
+                    List<CloudFile> deltaBaseFiles = uploadedFiles.FindAll(x => !x.IsCommitted);
 
                     if (deltaBaseFiles.Count > 0)
                     {
@@ -361,15 +361,15 @@ namespace DorbeVex.SAgent
                     // The original size is counted from the baselines of every returned file,
                     // whether committed or not. The actual size counts only committed files,
                     // including those from the baseline pass.
-                    originalFileSize += bestFiles.Where(x => x.Baseline != null).Sum(x => x.Baseline.Size);
+                    originalFileSize += uploadedFiles.Where(x => x.Baseline != null).Sum(x => x.Baseline.Size);
 
-                    actualFileSize += bestFiles.Where(x => x.IsCommitted).Sum(x => x.Size);
+                    actualFileSize += uploadedFiles.Where(x => x.IsCommitted).Sum(x => x.Size);
 
-                    int filesUploadedCount = bestFiles.Count;
+                    int filesUploadedCount = uploadedFiles.Count;
 
                     // UpdateCache deletes every CloudFile it is given, so it must run after the
-                    // sizes above have been read from bestFiles.
-                    UpdateCache(cachedFilesToProcess, bestFiles, progress);
+                    // sizes above have been read from uploadedFiles.
+                    UpdateCache(cachedFilesToProcess, uploadedFiles, progress);
                     ResultsAccumulator.AddToResult(BackupResultType.FileUploaded, filesUploadedCount);
 
                     // When the batcher has failed, both size totals are reported as zero, while
@@ -486,7 +486,7 @@ namespace DorbeVex.SAgent
 
         private List<CloudFile> UploadFiles(IProgressSubscriber progress)
         {
-            List<CloudFile> bestFiles = new List<CloudFile>();
+            List<CloudFile> uploadedFiles = new List<CloudFile>();
 
             int failCount = 0;
 
@@ -500,7 +500,7 @@ namespace DorbeVex.SAgent
                 do
                 {
                     pauseNotifier.WaitOne();
-                    bestFiles = currentPackage.Upload(this, progress);
+                    uploadedFiles = currentPackage.Upload(this, progress);
                 }
                 while (paused);
             }
@@ -532,7 +532,7 @@ namespace DorbeVex.SAgent
                 }
             }
 
-            return bestFiles;
+            return uploadedFiles;
         }
 
         private int FailAndLogFiles(CloudPackage cloudPackage, IProgressSubscriber progress, CloudPackageException e)
@@ -550,14 +550,14 @@ namespace DorbeVex.SAgent
                 return FailAndLogFiles(cloudPackage.BackupsetFiles, message);
             }
 
-            var filesUploaded = new List<string>();
+            var failedPaths = new List<string>();
 
             foreach (CloudFile key in cloudPackage.FailedFiles.Keys)
             {
                 DataUnit failedFile = key.Baseline;
                 Exception exception = cloudPackage.FailedFiles[key];
 
-                filesUploaded.Add(failedFile.Path);
+                failedPaths.Add(failedFile.Path);
 
                 ResultsAccumulator.AddError(failedFile.Path, exception.Message);
                 ResultsAccumulator.AddToResult(BackupResultType.ErrorFileSize, failedFile.Size);
@@ -568,12 +568,12 @@ namespace DorbeVex.SAgent
             return cloudPackage.FailedFiles.Count;
         }
 
-        private int FailAndLogFiles(IEnumerable<BackupsetFile> commit, string message)
+        private int FailAndLogFiles(IEnumerable<BackupsetFile> files, string message)
         {
             Log.Debug("Log and fail some files");
             int failFiles = 0;
 
-            foreach (BackupsetFile file in commit)
+            foreach (BackupsetFile file in files)
             {
                 var deltaFile = file as DeltaFile;
 

@@ -26,16 +26,16 @@ namespace DorbeVex.SAgent
                 message = Encoding.UTF8.GetString(Convert.FromBase64String(message));
             }
 
-            var isWarningMessage = response.Headers["X-VALSAFEN-Error-Type"];
+            var errorType = response.Headers["X-VALSAFEN-Error-Type"];
 
             bool isWarning = false;
             bool isIOError = false;
-            if (!string.IsNullOrEmpty(isWarningMessage))
+            if (!string.IsNullOrEmpty(errorType))
             {
                 // The match ignores case, so "Warning" also counts; at most one of the two flags
                 // can be true.
-                isWarning = Encoding.UTF8.GetString(Convert.FromBase64String(isWarningMessage)).Equals("warning", StringComparison.OrdinalIgnoreCase);
-                isIOError = Encoding.UTF8.GetString(Convert.FromBase64String(isWarningMessage)).Equals("io_error", StringComparison.OrdinalIgnoreCase);
+                isWarning = Encoding.UTF8.GetString(Convert.FromBase64String(errorType)).Equals("warning", StringComparison.OrdinalIgnoreCase);
+                isIOError = Encoding.UTF8.GetString(Convert.FromBase64String(errorType)).Equals("io_error", StringComparison.OrdinalIgnoreCase);
             }
 
 

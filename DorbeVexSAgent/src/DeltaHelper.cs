@@ -51,13 +51,13 @@ namespace DorbeVex.SAgent
             
             try
             {
-                var dt = DateTime.Now;
+                var startTime = DateTime.Now;
                 deltaExe.Start();
                 // Waits with no timeout, so a hung tool blocks this call.
                 deltaExe.WaitForExit();
 
                 if (log.IsInfoEnabled)
-                    log.Info("Delta construction process takes {0} ms", (DateTime.Now - dt).TotalMilliseconds);
+                    log.Info("Delta construction process takes {0} ms", (DateTime.Now - startTime).TotalMilliseconds);
 
                 if (deltaExe.ExitCode != 0)
                 {
@@ -159,14 +159,14 @@ namespace DorbeVex.SAgent
         /// </summary>
         public static void CleanupDeltas(IEnumerable<DeltaFile> deltas)
         {
-            foreach (var md in deltas)
+            foreach (var delta in deltas)
             {
                 try
                 {
-                    File.Delete(md.Path);
-                    var deltasFolder = Path.GetDirectoryName(md.Path);
-                    var aFolder = Path.GetDirectoryName(deltasFolder);
-                    Directory.Delete(aFolder, true);
+                    File.Delete(delta.Path);
+                    var deltasFolder = Path.GetDirectoryName(delta.Path);
+                    var guidFolder = Path.GetDirectoryName(deltasFolder);
+                    Directory.Delete(guidFolder, true);
                 }
                 catch (Exception e)
                 {

@@ -58,9 +58,9 @@ namespace DorbeVex.SAgent
         private readonly ManualResetEvent _stopEvent = new ManualResetEvent(true);
         private IAccountService _accountService;
         private AgentStatus _agentStatus;
-        private IBackupsetRepository _backsetRepository;
+        private IBackupsetRepository _backupsetRepository;
         protected Cloud cloud;
-        private Timer timerWaitingStart;
+        private Timer timerEndTime;
         private BackupOption backupOption;
         private Timer timerMonitorsPinging;
         private long _reuploadFileId;
@@ -74,7 +74,7 @@ namespace DorbeVex.SAgent
 
                 _progressSubscriber = new AgentProgressSubscriber(this);
 
-                _backsetRepository = new BackupsetRepository();
+                _backupsetRepository = new BackupsetRepository();
 
                 // Every two minutes, connected monitors whose channel is no longer Opened are
                 // dropped, and the rest are pinged; one whose Ping fails because its channel is gone
@@ -127,14 +127,14 @@ namespace DorbeVex.SAgent
 
         public IBackupsetRepository BackupsetRepository
         {
-            get { return _backsetRepository; }
+            get { return _backupsetRepository; }
             set
             {
                 if (value == null)
                 {
                     throw new ArgumentNullException("value");
                 }
-                _backsetRepository = value;
+                _backupsetRepository = value;
             }
         }
 
@@ -386,9 +386,9 @@ namespace DorbeVex.SAgent
 
         private void StartBackupTimer(BackupRequest request)
         {
-            if (timerWaitingStart != null)
+            if (timerEndTime != null)
             {
-                timerWaitingStart.Dispose();
+                timerEndTime.Dispose();
             }
             _passBackupRequest = false;
 
@@ -397,7 +397,7 @@ namespace DorbeVex.SAgent
             {
                 Credentials credentials = request.Credentials;
                 BackupType backupType = request.BackupType;
-                timerWaitingStart = new Timer(o =>
+                timerEndTime = new Timer(o =>
                     {
                         OnBackupRequestTimeIsCome(credentials, backupType);
                     }, null, request.EndTime - DateTime.Now, TimeSpan.Zero);
@@ -475,7 +475,7 @@ namespace DorbeVex.SAgent
             }
         }
 
-        private Account AuthenticateUser(Credentials c)
+        private Account AuthenticateUser(Credentials credentials)
         {
             Account account = null;
             // The loop retries until sign-in succeeds or the run is canceled. Sign-in errors are
@@ -488,8 +488,8 @@ namespace DorbeVex.SAgent
                 }
                 try
                 {
-                    SendMessageAndLog(String.Format(Resources.AuthenticateUser, c.Name), MessageType.Info);
-                    account = _accountService.Authenticate(new UserCredentials(c.Name, c.Pwd));
+                    SendMessageAndLog(String.Format(Resources.AuthenticateUser, credentials.Name), MessageType.Info);
+                    account = _accountService.Authenticate(new UserCredentials(credentials.Name, credentials.Pwd));
                 }
                 catch (AuthException ex)
                 {
@@ -574,13 +574,13 @@ namespace DorbeVex.SAgent
         private void RunExchangeBackupset(Account acc, ResultsAccumulator accumulator, ICentralManagementCommunicator centralManagementCommunicator)
         {
             IEnumerable<ExchangeDatabase> exchangeDatabases = GetDatabasesForBackup(acc);
-            Boolean dbBackedup = false;
+            Boolean databaseFound = false;
 
-            // dbBackedup records whether any database was enumerated, not whether its backup
+            // databaseFound records whether any database was enumerated, not whether its backup
             // succeeded.
             foreach (ExchangeDatabase db in exchangeDatabases)
             {
-                dbBackedup = true;
+                databaseFound = true;
                 ServerBackupManager serverBackupManager = GetServerBackupManager(acc, db);
                 try
                 {
@@ -648,7 +648,7 @@ namespace DorbeVex.SAgent
                 }
             }
 
-            if (!dbBackedup)
+            if (!databaseFound)
             {
                 Log.Warn("There are no Exchange Databases selected to backup at the moment. So, nothing will be backed up.");
                 SendMessageAndLog("There are no Exchange Databases selected to backup at the moment. So, nothing will be backed up.", MessageType.Warning);
@@ -742,9 +742,9 @@ namespace DorbeVex.SAgent
 
         protected virtual IEnumerable<ExchangeDatabase> GetDatabasesForBackup(Account acc)
         {
-            using (ServerManager tempCabDir = new ServerManager(acc))
+            using (ServerManager serverManager = new ServerManager(acc))
             {
-                return tempCabDir.LoadDatabasesForBackup();
+                return serverManager.LoadDatabasesForBackup();
             }
         }
 
@@ -769,8 +769,7 @@ namespace DorbeVex.SAgent
 
             if (backupOption == BackupOption.None)
             {
-                var message = "No BackupType specified. Nothing will be backup!";
-                Log.Info(message);
+                Log.Info("No BackupType specified. Nothing will be backup!");
                 return;
             }
 
@@ -828,7 +827,7 @@ namespace DorbeVex.SAgent
 
             ApplyRemotePolicyIfRequired(acc);
 
-            List<DataUnit> dataunitslist = _backsetRepository.LoadUnits(acc.Login, backupOption);
+            List<DataUnit> dataunitslist = _backupsetRepository.LoadUnits(acc.Login, backupOption);
             AddShareToConRepositoryBasedOnUNCpaths(acc.Login, dataunitslist);
 
             if (backupOption.Has(BackupOption.StateOfSystem))
@@ -892,9 +891,9 @@ namespace DorbeVex.SAgent
                 {
                     //Applying SmartScanner settings
                     ScanSettingsRepository repository = new ScanSettingsRepository(account, Common.DB.DB.Config());
-                    SmartScannerSettings ss = repository.Load() ?? repository.New();
-                    ss.RefreshFromPolicy(policy);
-                    repository.Save(ss);
+                    SmartScannerSettings smartScannerSettings = repository.Load() ?? repository.New();
+                    smartScannerSettings.RefreshFromPolicy(policy);
+                    repository.Save(smartScannerSettings);
 
                     //Applying Scheduler settings
                     WindowsCredentials credentials = GetWindowsCredentials(policy);
@@ -991,14 +990,14 @@ namespace DorbeVex.SAgent
 
             // Paths already in the backup set and image-stream paths are excluded, so files are
             // not uploaded twice.
-            foreach (DataUnit sc in dataunitslist)
+            foreach (DataUnit unit in dataunitslist)
             {
-                scanner.SmartScannerSettings.ExcludeFromResults(sc.WeakPath);
+                scanner.SmartScannerSettings.ExcludeFromResults(unit.WeakPath);
             }
 
-            foreach (String s in ImageStreamRepository.Load(acc.Login))
+            foreach (String path in ImageStreamRepository.Load(acc.Login))
             {
-                scanner.SmartScannerSettings.ExcludeFromResults(s);
+                scanner.SmartScannerSettings.ExcludeFromResults(path);
             }
 
             long filesCount = scanner.SmartScannerSettings.SmartScannerFilesCount;
@@ -1042,7 +1041,7 @@ namespace DorbeVex.SAgent
             }
         }
 
-        private List<DataUnit> LoadReUploadsFile(String userName, String Password)
+        private List<DataUnit> LoadReUploadsFile(String userName, String password)
         {
             List<DataUnit> duList = new List<DataUnit>();
 
@@ -1055,7 +1054,7 @@ namespace DorbeVex.SAgent
                                                                           FileId = _reuploadFileId,
                                                                           FilesCount = 5000,
                                                                           UserName = userName,
-                                                                          Password = Password,
+                                                                          Password = password,
                                                                           SystemName = Environment.MachineName
                                                                       };
 
@@ -1114,17 +1113,17 @@ namespace DorbeVex.SAgent
 
             do
             {
-                List<DataUnit> tempList = new List<DataUnit>();
+                List<DataUnit> filesToUpload = new List<DataUnit>();
                 Int64 estimatedPackageSize = 0;
 
                 // Get the list of batches and back them up individually
                 foreach (DataUnit unit in batcher.GetNext())
                 {
-                    ContainerDataUnit cont = unit as ContainerDataUnit;
+                    ContainerDataUnit container = unit as ContainerDataUnit;
 
                     // A null cast result (a unit that is not a ContainerDataUnit) is still passed
                     // to the filter, so every ISelectionPredicate here has to accept null.
-                    if (!backupsetFilter.IsSelected(cont))
+                    if (!backupsetFilter.IsSelected(container))
                     {
                         continue;
                     }
@@ -1132,7 +1131,7 @@ namespace DorbeVex.SAgent
                     Int32 errorCount = 0;
 
                     // Quick enumeration on terminal size which should be fast
-                    BatchSizeOrderedEnumerable mini = new BatchSizeOrderedEnumerable(unit.WalkOnTerminals(), 5000);
+                    BatchSizeOrderedEnumerable terminalBatcher = new BatchSizeOrderedEnumerable(unit.WalkOnTerminals(), 5000);
 
                     // The pause check happens once per unit, before its files are enumerated.
                     // Packages also wait in AssemblePackageAndUpload.
@@ -1143,7 +1142,7 @@ namespace DorbeVex.SAgent
                         {
                             break;
                         }
-                        foreach (BackupsetFile file in mini.GetNext())
+                        foreach (BackupsetFile file in terminalBatcher.GetNext())
                         {
                             if (file.Exists() && backupsetFilter.IsSupportedFileForBackup(file.DotExtension))
                             {
@@ -1153,27 +1152,27 @@ namespace DorbeVex.SAgent
                                 }
 
                                 // Only do this test if filesToUpload.Count > 0
-                                Boolean packageIsBig = tempList.Count > 0 &&
+                                Boolean packageIsBig = filesToUpload.Count > 0 &&
                                                        (file.Size > maxFileSizeInBatch ||
                                                         estimatedPackageSize + file.Size >= maxUncompressedBatchSize ||
-                                                        !(tempList.Count < maxFilesPerBatch));
+                                                        !(filesToUpload.Count < maxFilesPerBatch));
 
                                 if (packageIsBig) // Upload it
                                 {
-                                    if (!AssemblePackageAndUpload(tempList))
+                                    if (!AssemblePackageAndUpload(filesToUpload))
                                     {
                                         errorCount++;
                                     }
 
-                                    tempList = new List<DataUnit>();
+                                    filesToUpload = new List<DataUnit>();
                                     estimatedPackageSize = 0;
                                 }
 
-                                tempList.Add(file);
+                                filesToUpload.Add(file);
                                 estimatedPackageSize += file.Size;
                             }
                         }
-                    } while (mini.HasMoreItems);
+                    } while (terminalBatcher.HasMoreItems);
                     
                     if (errorCount > 0)
                     {
@@ -1200,9 +1199,9 @@ namespace DorbeVex.SAgent
                 // Whatever is left after the last batch is uploaded here. This happens on every
                 // pass of the outer loop, so a package never spans two batches of the outer
                 // enumerator.
-                if (tempList.Count > 0)
+                if (filesToUpload.Count > 0)
                 {
-                    AssemblePackageAndUpload(tempList);
+                    AssemblePackageAndUpload(filesToUpload);
                 }
 
             } while (batcher.HasMoreItems);

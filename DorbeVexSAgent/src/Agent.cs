@@ -221,7 +221,7 @@ namespace DorbeVex.SAgent
             lock (_syncRoot)
             {
                 _backupRequests.Enqueue(backupRequest);
-                SendMessageAndLog(String.Format(Resources.BackupRequestCreated, backupRequest.BackupType, backupRequest.Credentials.Name));
+                SendMessage(String.Format(Resources.BackupRequestCreated, backupRequest.BackupType, backupRequest.Credentials.Name));
                 // Only the first caller while the agent is idle becomes the processing thread.
                 // Later callers, also while it is paused or canceling, just enqueue and return at
                 // once.
@@ -269,7 +269,7 @@ namespace DorbeVex.SAgent
                             ICentralManagementCommunicator cm = CreateNewCentralManagementCommunicator(accumulator, request.BackupType);
                             try
                             {
-                                SendMessageAndLog(String.Format(Resources.BackupAccountStart, request.BackupType,
+                                SendMessage(String.Format(Resources.BackupAccountStart, request.BackupType,
                                                                 request.Credentials.Name));
 
                                 cm.Start();
@@ -288,7 +288,7 @@ namespace DorbeVex.SAgent
                                 {
                                     RunBackupset(account, request.BackupType, accumulator, cm);
                                 }
-                                SendMessageAndLog(String.Format(Resources.BackupAccountCompleted, request.BackupType,
+                                SendMessage(String.Format(Resources.BackupAccountCompleted, request.BackupType,
                                                                 request.Credentials.Name));
                             }
                             catch (Exception ex)
@@ -302,7 +302,7 @@ namespace DorbeVex.SAgent
                                 {
                                     Log.Fatal(ex, "Backup account");
                                 }
-                                SendMessageAndLog(ex is EndpointNotFoundException ? Resources.EndPointNotFound : ex.Message, MessageType.Error);
+                                SendMessage(ex is EndpointNotFoundException ? Resources.EndPointNotFound : ex.Message, MessageType.Error);
                             }
                             finally
                             {
@@ -406,8 +406,8 @@ namespace DorbeVex.SAgent
 
         private void OnBackupRequestTimeIsCome(Credentials credentials, BackupType backupType)
         {
-            SendMessageAndLog(String.Format("Backup timer event for {0}[{1}].", credentials.Name, backupType), MessageType.Info);
-            SendMessageAndLog(String.Format("Backup request time [{0}, {1}] was come.", backupType, credentials.Name), MessageType.Info);
+            SendMessage(String.Format("Backup timer event for {0}[{1}].", credentials.Name, backupType), MessageType.Info);
+            SendMessage(String.Format("Backup request time [{0}, {1}] was come.", backupType, credentials.Name), MessageType.Info);
             // This only sets a flag. The next package upload sees the flag and cancels the backup.
             _passBackupRequest = true;
         }
@@ -422,7 +422,7 @@ namespace DorbeVex.SAgent
                 {
                     _agentStatus = status;
                 }
-                OnAgentStatusChanged(o => o.StatusChanged(status));
+                NotifyMonitors(o => o.StatusChanged(status));
             }
         }
 
@@ -439,12 +439,12 @@ namespace DorbeVex.SAgent
                 // the run got past authentication into an upload phase.
                 if (_agentStatus == AgentStatus.Cancel)
                 {
-                    SendMessageAndLog(Resources.BackupCanceled, MessageType.Warning);
+                    SendMessage(Resources.BackupCanceled, MessageType.Warning);
                     results.Canceled = true;
                 }
                 else if (_batcherController.Failed || results.Exception != null)
                 {
-                    SendMessageAndLog(Resources.BackupFailed, MessageType.Error);
+                    SendMessage(Resources.BackupFailed, MessageType.Error);
                 }
             }
             // A CanceledBackup event is sent only for the Cancel status. A failed run is still
@@ -452,25 +452,25 @@ namespace DorbeVex.SAgent
             cm.SendEvent(_agentStatus == AgentStatus.Cancel ? EventType.CanceledBackup : EventType.FinishBackup);
 
             Log.Info(results.UnchangedFilesString);
-            SendMessageAndLog(results.UnchangedFilesString, MessageType.Info);
+            SendMessage(results.UnchangedFilesString, MessageType.Info);
             Log.Info(results.UploadedFilesString);
-            SendMessageAndLog(results.UploadedFilesString, MessageType.Info);
+            SendMessage(results.UploadedFilesString, MessageType.Info);
 
             if (results.ErrorFilesCount > 0)
             {
                 Log.Warn(results.ErrorFilesString);
-                SendMessageAndLog(results.ErrorFilesString, MessageType.Warning);
+                SendMessage(results.ErrorFilesString, MessageType.Warning);
             }
 
             if (account.SendEmailReport && account.HasEmailAddress)
             {
                 if (EmailReportSender.Send(results, backupType))
                 {
-                    SendMessageAndLog(String.Format(Resources.MessageReportSent, account.EmailAddressToSendReportsTo), MessageType.Info);
+                    SendMessage(String.Format(Resources.MessageReportSent, account.EmailAddressToSendReportsTo), MessageType.Info);
                 }
                 else
                 {
-                    SendMessageAndLog(String.Format(Resources.ErrorReportSent, account.EmailAddressToSendReportsTo), MessageType.Warning);
+                    SendMessage(String.Format(Resources.ErrorReportSent, account.EmailAddressToSendReportsTo), MessageType.Warning);
                 }
             }
         }
@@ -488,18 +488,18 @@ namespace DorbeVex.SAgent
                 }
                 try
                 {
-                    SendMessageAndLog(String.Format(Resources.AuthenticateUser, credentials.Name), MessageType.Info);
+                    SendMessage(String.Format(Resources.AuthenticateUser, credentials.Name), MessageType.Info);
                     account = _accountService.Authenticate(new UserCredentials(credentials.Name, credentials.Pwd));
                 }
                 catch (AuthException ex)
                 {
                     Log.Warn(ex.Message);
-                    SendMessageAndLog(ex.Message, MessageType.Warning);
+                    SendMessage(ex.Message, MessageType.Warning);
                 }
                 catch (Exception ex)
                 {
                     Log.Error(ex);
-                    SendMessageAndLog(ex is EndpointNotFoundException ? Resources.EndPointNotFound : ex.Message, MessageType.Error);
+                    SendMessage(ex is EndpointNotFoundException ? Resources.EndPointNotFound : ex.Message, MessageType.Error);
                 }
 
                 if (_agentStatus == AgentStatus.Cancel)
@@ -515,7 +515,7 @@ namespace DorbeVex.SAgent
                 {
                     return account;
                 }
-                SendMessageAndLog(Resources.WaitingForInternetConnection, MessageType.Status);
+                SendMessage(Resources.WaitingForInternetConnection, MessageType.Status);
                 internetConnection.Establish();
             }
             return account;
@@ -594,7 +594,7 @@ namespace DorbeVex.SAgent
                         break;
                     }
                     string msg = String.Format(Resources.MessageBackupDatabase, serverBackupManager.IsFullBackup ? Resources.BackupModeFull : Resources.BackupModeIncremental, db.Name);
-                    SendMessageAndLog(msg, MessageType.Info);
+                    SendMessage(msg, MessageType.Info);
                     centralManagementCommunicator.SendEvent(EventType.StartBackup);
                     if (Log.IsInfoEnabled)
                     {
@@ -651,7 +651,7 @@ namespace DorbeVex.SAgent
             if (!databaseFound)
             {
                 Log.Warn("There are no Exchange Databases selected to backup at the moment. So, nothing will be backed up.");
-                SendMessageAndLog("There are no Exchange Databases selected to backup at the moment. So, nothing will be backed up.", MessageType.Warning);
+                SendMessage("There are no Exchange Databases selected to backup at the moment. So, nothing will be backed up.", MessageType.Warning);
             }
         }
 
@@ -773,7 +773,7 @@ namespace DorbeVex.SAgent
                 return;
             }
 
-            SendMessageAndLog(Resources.MessageReuploading, MessageType.Info);
+            SendMessage(Resources.MessageReuploading, MessageType.Info);
             // Progress is muted while the reupload queue is processed and turned back on before
             // the main backup.
             _progressSubscriber.Enable(false);
@@ -804,7 +804,7 @@ namespace DorbeVex.SAgent
 
             _progressSubscriber.Enable(true);
 
-            SendMessageAndLog(Resources.MessageBackup, MessageType.Info);
+            SendMessage(Resources.MessageBackup, MessageType.Info);
             SelfHealing selfHealing = new SelfHealing(acc);
             if (!selfHealing.IsHealed)
             {
@@ -849,7 +849,7 @@ namespace DorbeVex.SAgent
                 List<DataUnit> filesMarkedToPurge = dataunitslist.Where(du => du.BackupOption.Has(BackupOption.PurgeOldVersions) && du.Exists() && du.CanAccess()).ToList();
                 if (filesMarkedToPurge.Count > 0)
                 {
-                    SendMessageAndLog(Resources.MessageStartPurgingOldVersions, MessageType.Info);
+                    SendMessage(Resources.MessageStartPurgingOldVersions, MessageType.Info);
 
                     filesWithException = filesMarkedToPurge.Count;
 
@@ -860,7 +860,7 @@ namespace DorbeVex.SAgent
             {
                 String msg = String.Format("Error in purging old versions (files affected {0}). {1}", filesWithException, ex.Message);
                 Log.Error(ex, msg);
-                SendMessageAndLog(msg, MessageType.Warning);
+                SendMessage(msg, MessageType.Warning);
             }
 
 
@@ -970,7 +970,7 @@ namespace DorbeVex.SAgent
                 return;
             }
 
-            SendMessageAndLog(Resources.MessageScanning, MessageType.Info);
+            SendMessage(Resources.MessageScanning, MessageType.Info);
             if (_agentStatus == AgentStatus.Cancel)
             {
                 return;
@@ -1001,12 +1001,12 @@ namespace DorbeVex.SAgent
             }
 
             long filesCount = scanner.SmartScannerSettings.SmartScannerFilesCount;
-            SendMessageAndLog(String.Format(Resources.MessageGatheredFilesCountForSmarScannerBackup, filesCount), MessageType.Info);
+            SendMessage(String.Format(Resources.MessageGatheredFilesCountForSmarScannerBackup, filesCount), MessageType.Info);
             if (filesCount > 0)
             {
                 String msg = String.Format(Resources.MessageStartingSmarScannerBackup, filesCount);
                 Log.Info(msg);
-                SendMessageAndLog(msg, MessageType.Info);
+                SendMessage(msg, MessageType.Info);
                 _stopEvent.WaitOne();
                 
                 UploadBackupsetFiles(new SmartScannerFilter(acc.Login), scanner.SmartScannerSettings.ScannedFiles);
@@ -1228,19 +1228,19 @@ namespace DorbeVex.SAgent
             catch (Exception ex)
             {
                 Log.Error(ex, "Uploading backup set files");
-                SendMessageAndLog(ex is EndpointNotFoundException ? Resources.EndPointNotFound : ex.Message, MessageType.Error);
+                SendMessage(ex is EndpointNotFoundException ? Resources.EndPointNotFound : ex.Message, MessageType.Error);
                 return false;
             }
         }
 
-        private void SendMessageAndLog(String message, MessageType type = MessageType.Info)
+        private void SendMessage(String message, MessageType type = MessageType.Info)
         {
-            OnAgentStatusChanged(agentMonitor => agentMonitor.Notify(type, message));
+            NotifyMonitors(agentMonitor => agentMonitor.Notify(type, message));
         }
 
-        private void SendProgressAndLog(String filename, Int64 progress, Int64 total, String action)
+        private void SendProgress(String filename, Int64 progress, Int64 total, String action)
         {
-            OnAgentStatusChanged(o => o.Progress(filename, progress, total, action));
+            NotifyMonitors(o => o.Progress(filename, progress, total, action));
         }
 
         /// <summary>
@@ -1249,7 +1249,7 @@ namespace DorbeVex.SAgent
         /// fails because its channel is gone, is dropped. Other exceptions thrown by a monitor are
         /// logged and swallowed.
         /// </summary>
-        private void OnAgentStatusChanged(Action<IAgentMonitor> act)
+        private void NotifyMonitors(Action<IAgentMonitor> act)
         {
             lock (_syncRoot)
             {
@@ -1310,7 +1310,7 @@ namespace DorbeVex.SAgent
             {
                 if (unit != null && IsEnabled())
                 {
-                    _agent.SendProgressAndLog(unit.Path, progress, total, action);
+                    _agent.SendProgress(unit.Path, progress, total, action);
                 }
             }
 
@@ -1318,7 +1318,7 @@ namespace DorbeVex.SAgent
             {
                 if (IsEnabled())
                 {
-                    _agent.SendMessageAndLog(message, type: type);
+                    _agent.SendMessage(message, type: type);
                 }
             }
 

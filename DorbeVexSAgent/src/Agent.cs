@@ -35,7 +35,6 @@ using DorbeVex.Client.Library.Core.TaskSheduler;
 using DorbeVex.Client.Library.MVP.Presenters;
 using DorbeVex.Integration.Scheduler;
 using Task = DorbeVex.Integration.Scheduler.Task;
-using ResultsAccumulator = DorbeVex.SAgent.BackupResultsAccumulator;
 
 namespace DorbeVex.SAgent
 {
@@ -265,7 +264,7 @@ namespace DorbeVex.SAgent
                             // so a paused agent can still leave.
                             _stopEvent.WaitOne();
 
-                            var accumulator = new ResultsAccumulator(account);
+                            var accumulator = new BackupResultsAccumulator(account);
                             ICentralManagementCommunicator cm = CreateNewCentralManagementCommunicator(accumulator, request.BackupType);
                             try
                             {
@@ -426,7 +425,7 @@ namespace DorbeVex.SAgent
             }
         }
 
-        private void SaveResults(Account account, ResultsAccumulator results, ICentralManagementCommunicator cm, BackupType backupType)
+        private void SaveResults(Account account, BackupResultsAccumulator results, ICentralManagementCommunicator cm, BackupType backupType)
         {
             account.LastBackupTime = DateTime.Now;
             Global.AccountRepository.Save(account);
@@ -566,12 +565,12 @@ namespace DorbeVex.SAgent
             return false;
         }
 
-        protected virtual ICentralManagementCommunicator CreateNewCentralManagementCommunicator(ResultsAccumulator accumulator, BackupType backupType)
+        protected virtual ICentralManagementCommunicator CreateNewCentralManagementCommunicator(BackupResultsAccumulator accumulator, BackupType backupType)
         {
             return new CentralManagementCommunicator(accumulator, backupType);
         }
 
-        private void RunExchangeBackupset(Account acc, ResultsAccumulator accumulator, ICentralManagementCommunicator centralManagementCommunicator)
+        private void RunExchangeBackupset(Account acc, BackupResultsAccumulator accumulator, ICentralManagementCommunicator centralManagementCommunicator)
         {
             IEnumerable<ExchangeDatabase> exchangeDatabases = GetDatabasesForBackup(acc);
             Boolean databaseFound = false;
@@ -748,7 +747,7 @@ namespace DorbeVex.SAgent
             }
         }
 
-        private void RunBackupset(Account acc, BackupType backupType, ResultsAccumulator accumulator, ICentralManagementCommunicator cm)
+        private void RunBackupset(Account acc, BackupType backupType, BackupResultsAccumulator accumulator, ICentralManagementCommunicator cm)
         {
             // SystemState is checked after AllDisk and replaces it rather than being combined.
             // Smart is OR-ed onto whichever of the two was set.
@@ -789,7 +788,7 @@ namespace DorbeVex.SAgent
                     // A cloud is created under the lock so that Cancel, Pause and Resume always
                     // act on the current instance. The cancel check follows the assignment, so a
                     // cancel issued during creation is still honoured.
-                    cloud = new Cloud(acc, new ResultsAccumulator(acc), true);
+                    cloud = new Cloud(acc, new BackupResultsAccumulator(acc), true);
                     cloud.BatcherController = _batcherController;
                     if (_agentStatus == AgentStatus.Cancel)
                     {

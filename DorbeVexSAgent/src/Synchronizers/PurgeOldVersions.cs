@@ -116,17 +116,17 @@ namespace DorbeVex.SAgent.Synchronizers
             {
               // The changed file's directory is dropped from the recovery tree, so its files are
               // never deleted here.
-              var file = FindInRecovery(System.IO.Path.GetDirectoryName(terminalPath));
+              var directory = FindInRecovery(System.IO.Path.GetDirectoryName(terminalPath));
 
-              if (file != null)
+              if (directory != null)
               {
-                if (RemoveChildrenFromRecoveryTree(file))
+                if (RemoveChildrenFromRecoveryTree(directory))
                   Log.Warn("As {0} has changed, its 'parent directory' reference has been removed", terminalPath);
 
-                var relevant = file.WeakPath;
+                var directoryPath = directory.WeakPath;
 
-                if (!lookedUp.ContainsKey(relevant))
-                  lookedUp.Add(relevant, null);
+                if (!lookedUp.ContainsKey(directoryPath))
+                  lookedUp.Add(directoryPath, null);
               }
             }
             else // ok it did not change

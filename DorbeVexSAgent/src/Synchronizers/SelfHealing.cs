@@ -19,7 +19,7 @@ namespace DorbeVex.SAgent.Synchronizers
     private IDatabase recoveryDB;
 
     private readonly Account userAccount;
-    private readonly String timestamp;
+    private readonly String markerPath;
 
     public SelfHealing(Account account)
     {
@@ -28,14 +28,14 @@ namespace DorbeVex.SAgent.Synchronizers
 
       userAccount = account;
       // Marker path is per login, e.g. "bob_Last_Self_Healing" in the common data folder.
-      timestamp = Path.Combine(ApplicationSettings.CommonApplicationDataFolder, account.Login + "_Last_Self_Healing");
+      markerPath = Path.Combine(ApplicationSettings.CommonApplicationDataFolder, account.Login + "_Last_Self_Healing");
     }
 
     private static readonly ILog Log = LogManager.GetLog(MethodBase.GetCurrentMethod().DeclaringType);
 
     public bool IsHealed
     {
-      get { return File.Exists(timestamp); }
+      get { return File.Exists(markerPath); }
     }
 
     public void Heal()
@@ -58,7 +58,7 @@ namespace DorbeVex.SAgent.Synchronizers
 
       // The marker is written even when nothing needed healing, so the check never repeats for
       // this account.
-      File.Create(timestamp).Dispose();
+      File.Create(markerPath).Dispose();
     }
 
     private void HealOutOfVssEntries()
@@ -108,21 +108,21 @@ namespace DorbeVex.SAgent.Synchronizers
 
               // Splits e.g. C:\a\b.txt into name "b.txt" and path "C:\a" to match the recovery
               // columns.
-              var lastIndexOf = file.LastIndexOf(Path.DirectorySeparatorChar);
+              var separatorIndex = file.LastIndexOf(Path.DirectorySeparatorChar);
 
-              if (lastIndexOf < 0)
+              if (separatorIndex < 0)
                 continue;
 
-              var name = file.Substring(lastIndexOf + 1);
-              var path = file.Substring(0, lastIndexOf);
+              var name = file.Substring(separatorIndex + 1);
+              var path = file.Substring(0, separatorIndex);
 
-              var backupsetTime = recoveryDB.ExecuteScalar<DateTime>(recoveryStat, name, path);
+              var recoveryTime = recoveryDB.ExecuteScalar<DateTime>(recoveryStat, name, path);
               var fileTime = new FileInfo(file).LastWriteTime;
               // One-minute tolerance: a recovery time of 10:00:30 against a file time of 10:01:00
               // is later than 10:00:00, so the row is healed.
               var deltaTime = fileTime.AddMinutes(-1);
 
-              if (backupsetTime > deltaTime)
+              if (recoveryTime > deltaTime)
               {
                 healed++;
                 backupsetDB.ExecuteNonQuery(backupsetStat, fileTime, file);

@@ -43,11 +43,11 @@ namespace DorbeVex.SAgent
                 {
                     foreach (var email in backupResult.Account.EmailsAddresses)
                     {
-                        var ans = ws.Channel.sendEmail2(email, fromAddress, subject, body, true);
+                        var response = ws.Channel.sendEmail2(email, fromAddress, subject, body, true);
 
-                        if (!string.IsNullOrEmpty(ans.argStrErrorMessage))
+                        if (!string.IsNullOrEmpty(response.argStrErrorMessage))
                         {
-                            log.Error("Failed to send backup report email to {0}. Error: {1}", email, ans.argStrErrorMessage);
+                            log.Error("Failed to send backup report email to {0}. Error: {1}", email, response.argStrErrorMessage);
                             return false;
                         }
                         else
@@ -78,10 +78,10 @@ namespace DorbeVex.SAgent
             if (backupType.Has(BackupType.Exchange))
                 type = BackupType.Exchange;
 
-            var presenter = type == BackupType.Online ? "Normal" : Enum.GetName(typeof (BackupType), type);
+            var typeName = type == BackupType.Online ? "Normal" : Enum.GetName(typeof (BackupType), type);
 
             // Every report is labelled as scheduled, whatever flags were passed in.
-            return string.Format("{0} (Scheduled)", presenter);
+            return string.Format("{0} (Scheduled)", typeName);
         }
 
         private static string CreateBody(BackupResultsAccumulator backupResult, DateTime endTime)
@@ -108,7 +108,7 @@ namespace DorbeVex.SAgent
 
             mailTmpl = mailTmpl.Replace("@@REPORT_TABLE@@", reportTbl);
             mailTmpl = mailTmpl.Replace("@@CURRENT_TIME@@", endTime.ToString(CultureInfo.InvariantCulture));
-            mailTmpl = mailTmpl.Replace("@@ERROR_TABLE@@",  GetErrros(backupResult, 20));
+            mailTmpl = mailTmpl.Replace("@@ERROR_TABLE@@",  GetErrors(backupResult, 20));
             mailTmpl = mailTmpl.Replace("@@ERROR_DETAILS@@", GetExceptionCancelAndWarningAdditionalInfo(backupResult));
             mailTmpl = mailTmpl.Replace("@@PROGRAM_NAME@@", ApplicationSettings.ApplicationCaptionBranded);
 
@@ -119,7 +119,7 @@ namespace DorbeVex.SAgent
         /// First pass writes the first path of each error kind. Second pass fills in the remaining
         /// paths until maxErrorsCount rows in total have been written.
         /// </summary>
-        private static string GetErrros(BackupResultsAccumulator backupResult, int maxErrorsCount)
+        private static string GetErrors(BackupResultsAccumulator backupResult, int maxErrorsCount)
         {
             if (!backupResult.HasErrors)
                 return String.Empty;

@@ -196,13 +196,11 @@ namespace DorbeVex.SAgent.CM
         /// </summary>
         protected virtual CM.Settings GetSettingsFromService()
         {
-            CM.Settings returnObject;
             using (var ws = WS.Init<CMS.ICentralManagementService>())
             {
-                returnObject = ws.Channel.GetSettings(Environment.MachineName, backupResults.Account.Login,
+                return ws.Channel.GetSettings(Environment.MachineName, backupResults.Account.Login,
                                                       backupResults.Account.AuthenticationToken);
             }
-            return returnObject;
         }
 
         public void Stop()
@@ -240,7 +238,7 @@ namespace DorbeVex.SAgent.CM
             // to 1 so a value is still reported.
             if (backupStarted != DateTime.MinValue)
             {
-                dataContractEvent.BackupDuration = (long)(((TimeSpan)(dataContractEvent.ClientDate - backupStarted)).TotalSeconds);
+                dataContractEvent.BackupDuration = (long)(dataContractEvent.ClientDate - backupStarted).TotalSeconds;
                 if (dataContractEvent.BackupDuration == 0)
                     dataContractEvent.BackupDuration = 1;
             }

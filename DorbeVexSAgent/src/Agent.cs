@@ -35,7 +35,6 @@ using DorbeVex.Client.Library.Core.TaskSheduler;
 using DorbeVex.Client.Library.MVP.Presenters;
 using DorbeVex.Integration.Scheduler;
 using Task = DorbeVex.Integration.Scheduler.Task;
-using ResultsAccumulator = DorbeVex.SAgent.BackupResultsAccumulator;
 
 namespace DorbeVex.SAgent
 {
@@ -58,9 +57,9 @@ namespace DorbeVex.SAgent
         private readonly ManualResetEvent _stopEvent = new ManualResetEvent(true);
         private IAccountService _accountService;
         private AgentStatus _agentStatus;
-        private IBackupsetRepository _backsetRepository;
+        private IBackupsetRepository _backupsetRepository;
         protected Cloud cloud;
-        private Timer timerWaitingStart;
+        private Timer timerEndTime;
         private BackupOption backupOption;
         private Timer timerMonitorsPinging;
         private long _reuploadFileId;
@@ -74,7 +73,7 @@ namespace DorbeVex.SAgent
 
                 _progressSubscriber = new AgentProgressSubscriber(this);
 
-                _backsetRepository = new BackupsetRepository();
+                _backupsetRepository = new BackupsetRepository();
 
                 // Every two minutes, connected monitors whose channel is no longer Opened are
                 // dropped, and the rest are pinged; one whose Ping fails because its channel is gone
@@ -127,14 +126,14 @@ namespace DorbeVex.SAgent
 
         public IBackupsetRepository BackupsetRepository
         {
-            get { return _backsetRepository; }
+            get { return _backupsetRepository; }
             set
             {
                 if (value == null)
                 {
                     throw new ArgumentNullException("value");
                 }
-                _backsetRepository = value;
+                _backupsetRepository = value;
             }
         }
 
@@ -221,7 +220,7 @@ namespace DorbeVex.SAgent
             lock (_syncRoot)
             {
                 _backupRequests.Enqueue(backupRequest);
-                SendMessageAndLog(String.Format(Resources.BackupRequestCreated, backupRequest.BackupType, backupRequest.Credentials.Name));
+                SendMessage(String.Format(Resources.BackupRequestCreated, backupRequest.BackupType, backupRequest.Credentials.Name));
                 // Only the first caller while the agent is idle becomes the processing thread.
                 // Later callers, also while it is paused or canceling, just enqueue and return at
                 // once.
@@ -265,11 +264,11 @@ namespace DorbeVex.SAgent
                             // so a paused agent can still leave.
                             _stopEvent.WaitOne();
 
-                            var accumulator = new ResultsAccumulator(account);
+                            var accumulator = new BackupResultsAccumulator(account);
                             ICentralManagementCommunicator cm = CreateNewCentralManagementCommunicator(accumulator, request.BackupType);
                             try
                             {
-                                SendMessageAndLog(String.Format(Resources.BackupAccountStart, request.BackupType,
+                                SendMessage(String.Format(Resources.BackupAccountStart, request.BackupType,
                                                                 request.Credentials.Name));
 
                                 cm.Start();
@@ -288,7 +287,7 @@ namespace DorbeVex.SAgent
                                 {
                                     RunBackupset(account, request.BackupType, accumulator, cm);
                                 }
-                                SendMessageAndLog(String.Format(Resources.BackupAccountCompleted, request.BackupType,
+                                SendMessage(String.Format(Resources.BackupAccountCompleted, request.BackupType,
                                                                 request.Credentials.Name));
                             }
                             catch (Exception ex)
@@ -302,7 +301,7 @@ namespace DorbeVex.SAgent
                                 {
                                     Log.Fatal(ex, "Backup account");
                                 }
-                                SendMessageAndLog(ex is EndpointNotFoundException ? Resources.EndPointNotFound : ex.Message, MessageType.Error);
+                                SendMessage(ex is EndpointNotFoundException ? Resources.EndPointNotFound : ex.Message, MessageType.Error);
                             }
                             finally
                             {
@@ -386,9 +385,9 @@ namespace DorbeVex.SAgent
 
         private void StartBackupTimer(BackupRequest request)
         {
-            if (timerWaitingStart != null)
+            if (timerEndTime != null)
             {
-                timerWaitingStart.Dispose();
+                timerEndTime.Dispose();
             }
             _passBackupRequest = false;
 
@@ -397,7 +396,7 @@ namespace DorbeVex.SAgent
             {
                 Credentials credentials = request.Credentials;
                 BackupType backupType = request.BackupType;
-                timerWaitingStart = new Timer(o =>
+                timerEndTime = new Timer(o =>
                     {
                         OnBackupRequestTimeIsCome(credentials, backupType);
                     }, null, request.EndTime - DateTime.Now, TimeSpan.Zero);
@@ -406,8 +405,8 @@ namespace DorbeVex.SAgent
 
         private void OnBackupRequestTimeIsCome(Credentials credentials, BackupType backupType)
         {
-            SendMessageAndLog(String.Format("Backup timer event for {0}[{1}].", credentials.Name, backupType), MessageType.Info);
-            SendMessageAndLog(String.Format("Backup request time [{0}, {1}] was come.", backupType, credentials.Name), MessageType.Info);
+            SendMessage(String.Format("Backup timer event for {0}[{1}].", credentials.Name, backupType), MessageType.Info);
+            SendMessage(String.Format("Backup request time [{0}, {1}] was come.", backupType, credentials.Name), MessageType.Info);
             // This only sets a flag. The next package upload sees the flag and cancels the backup.
             _passBackupRequest = true;
         }
@@ -422,11 +421,11 @@ namespace DorbeVex.SAgent
                 {
                     _agentStatus = status;
                 }
-                OnAgentStatusChanged(o => o.StatusChanged(status));
+                NotifyMonitors(o => o.StatusChanged(status));
             }
         }
 
-        private void SaveResults(Account account, ResultsAccumulator results, ICentralManagementCommunicator cm, BackupType backupType)
+        private void SaveResults(Account account, BackupResultsAccumulator results, ICentralManagementCommunicator cm, BackupType backupType)
         {
             account.LastBackupTime = DateTime.Now;
             Global.AccountRepository.Save(account);
@@ -439,12 +438,12 @@ namespace DorbeVex.SAgent
                 // the run got past authentication into an upload phase.
                 if (_agentStatus == AgentStatus.Cancel)
                 {
-                    SendMessageAndLog(Resources.BackupCanceled, MessageType.Warning);
+                    SendMessage(Resources.BackupCanceled, MessageType.Warning);
                     results.Canceled = true;
                 }
                 else if (_batcherController.Failed || results.Exception != null)
                 {
-                    SendMessageAndLog(Resources.BackupFailed, MessageType.Error);
+                    SendMessage(Resources.BackupFailed, MessageType.Error);
                 }
             }
             // A CanceledBackup event is sent only for the Cancel status. A failed run is still
@@ -452,30 +451,30 @@ namespace DorbeVex.SAgent
             cm.SendEvent(_agentStatus == AgentStatus.Cancel ? EventType.CanceledBackup : EventType.FinishBackup);
 
             Log.Info(results.UnchangedFilesString);
-            SendMessageAndLog(results.UnchangedFilesString, MessageType.Info);
+            SendMessage(results.UnchangedFilesString, MessageType.Info);
             Log.Info(results.UploadedFilesString);
-            SendMessageAndLog(results.UploadedFilesString, MessageType.Info);
+            SendMessage(results.UploadedFilesString, MessageType.Info);
 
             if (results.ErrorFilesCount > 0)
             {
                 Log.Warn(results.ErrorFilesString);
-                SendMessageAndLog(results.ErrorFilesString, MessageType.Warning);
+                SendMessage(results.ErrorFilesString, MessageType.Warning);
             }
 
             if (account.SendEmailReport && account.HasEmailAddress)
             {
                 if (EmailReportSender.Send(results, backupType))
                 {
-                    SendMessageAndLog(String.Format(Resources.MessageReportSent, account.EmailAddressToSendReportsTo), MessageType.Info);
+                    SendMessage(String.Format(Resources.MessageReportSent, account.EmailAddressToSendReportsTo), MessageType.Info);
                 }
                 else
                 {
-                    SendMessageAndLog(String.Format(Resources.ErrorReportSent, account.EmailAddressToSendReportsTo), MessageType.Warning);
+                    SendMessage(String.Format(Resources.ErrorReportSent, account.EmailAddressToSendReportsTo), MessageType.Warning);
                 }
             }
         }
 
-        private Account AuthenticateUser(Credentials c)
+        private Account AuthenticateUser(Credentials credentials)
         {
             Account account = null;
             // The loop retries until sign-in succeeds or the run is canceled. Sign-in errors are
@@ -488,18 +487,18 @@ namespace DorbeVex.SAgent
                 }
                 try
                 {
-                    SendMessageAndLog(String.Format(Resources.AuthenticateUser, c.Name), MessageType.Info);
-                    account = _accountService.Authenticate(new UserCredentials(c.Name, c.Pwd));
+                    SendMessage(String.Format(Resources.AuthenticateUser, credentials.Name), MessageType.Info);
+                    account = _accountService.Authenticate(new UserCredentials(credentials.Name, credentials.Pwd));
                 }
                 catch (AuthException ex)
                 {
                     Log.Warn(ex.Message);
-                    SendMessageAndLog(ex.Message, MessageType.Warning);
+                    SendMessage(ex.Message, MessageType.Warning);
                 }
                 catch (Exception ex)
                 {
                     Log.Error(ex);
-                    SendMessageAndLog(ex is EndpointNotFoundException ? Resources.EndPointNotFound : ex.Message, MessageType.Error);
+                    SendMessage(ex is EndpointNotFoundException ? Resources.EndPointNotFound : ex.Message, MessageType.Error);
                 }
 
                 if (_agentStatus == AgentStatus.Cancel)
@@ -515,7 +514,7 @@ namespace DorbeVex.SAgent
                 {
                     return account;
                 }
-                SendMessageAndLog(Resources.WaitingForInternetConnection, MessageType.Status);
+                SendMessage(Resources.WaitingForInternetConnection, MessageType.Status);
                 internetConnection.Establish();
             }
             return account;
@@ -566,21 +565,21 @@ namespace DorbeVex.SAgent
             return false;
         }
 
-        protected virtual ICentralManagementCommunicator CreateNewCentralManagementCommunicator(ResultsAccumulator accumulator, BackupType backupType)
+        protected virtual ICentralManagementCommunicator CreateNewCentralManagementCommunicator(BackupResultsAccumulator accumulator, BackupType backupType)
         {
             return new CentralManagementCommunicator(accumulator, backupType);
         }
 
-        private void RunExchangeBackupset(Account acc, ResultsAccumulator accumulator, ICentralManagementCommunicator centralManagementCommunicator)
+        private void RunExchangeBackupset(Account acc, BackupResultsAccumulator accumulator, ICentralManagementCommunicator centralManagementCommunicator)
         {
             IEnumerable<ExchangeDatabase> exchangeDatabases = GetDatabasesForBackup(acc);
-            Boolean dbBackedup = false;
+            Boolean databaseFound = false;
 
-            // dbBackedup records whether any database was enumerated, not whether its backup
+            // databaseFound records whether any database was enumerated, not whether its backup
             // succeeded.
             foreach (ExchangeDatabase db in exchangeDatabases)
             {
-                dbBackedup = true;
+                databaseFound = true;
                 ServerBackupManager serverBackupManager = GetServerBackupManager(acc, db);
                 try
                 {
@@ -594,7 +593,7 @@ namespace DorbeVex.SAgent
                         break;
                     }
                     string msg = String.Format(Resources.MessageBackupDatabase, serverBackupManager.IsFullBackup ? Resources.BackupModeFull : Resources.BackupModeIncremental, db.Name);
-                    SendMessageAndLog(msg, MessageType.Info);
+                    SendMessage(msg, MessageType.Info);
                     centralManagementCommunicator.SendEvent(EventType.StartBackup);
                     if (Log.IsInfoEnabled)
                     {
@@ -648,10 +647,10 @@ namespace DorbeVex.SAgent
                 }
             }
 
-            if (!dbBackedup)
+            if (!databaseFound)
             {
                 Log.Warn("There are no Exchange Databases selected to backup at the moment. So, nothing will be backed up.");
-                SendMessageAndLog("There are no Exchange Databases selected to backup at the moment. So, nothing will be backed up.", MessageType.Warning);
+                SendMessage("There are no Exchange Databases selected to backup at the moment. So, nothing will be backed up.", MessageType.Warning);
             }
         }
 
@@ -742,13 +741,13 @@ namespace DorbeVex.SAgent
 
         protected virtual IEnumerable<ExchangeDatabase> GetDatabasesForBackup(Account acc)
         {
-            using (ServerManager tempCabDir = new ServerManager(acc))
+            using (ServerManager serverManager = new ServerManager(acc))
             {
-                return tempCabDir.LoadDatabasesForBackup();
+                return serverManager.LoadDatabasesForBackup();
             }
         }
 
-        private void RunBackupset(Account acc, BackupType backupType, ResultsAccumulator accumulator, ICentralManagementCommunicator cm)
+        private void RunBackupset(Account acc, BackupType backupType, BackupResultsAccumulator accumulator, ICentralManagementCommunicator cm)
         {
             // SystemState is checked after AllDisk and replaces it rather than being combined.
             // Smart is OR-ed onto whichever of the two was set.
@@ -769,12 +768,11 @@ namespace DorbeVex.SAgent
 
             if (backupOption == BackupOption.None)
             {
-                var message = "No BackupType specified. Nothing will be backup!";
-                Log.Info(message);
+                Log.Info("No BackupType specified. Nothing will be backup!");
                 return;
             }
 
-            SendMessageAndLog(Resources.MessageReuploading, MessageType.Info);
+            SendMessage(Resources.MessageReuploading, MessageType.Info);
             // Progress is muted while the reupload queue is processed and turned back on before
             // the main backup.
             _progressSubscriber.Enable(false);
@@ -790,7 +788,7 @@ namespace DorbeVex.SAgent
                     // A cloud is created under the lock so that Cancel, Pause and Resume always
                     // act on the current instance. The cancel check follows the assignment, so a
                     // cancel issued during creation is still honoured.
-                    cloud = new Cloud(acc, new ResultsAccumulator(acc), true);
+                    cloud = new Cloud(acc, new BackupResultsAccumulator(acc), true);
                     cloud.BatcherController = _batcherController;
                     if (_agentStatus == AgentStatus.Cancel)
                     {
@@ -805,7 +803,7 @@ namespace DorbeVex.SAgent
 
             _progressSubscriber.Enable(true);
 
-            SendMessageAndLog(Resources.MessageBackup, MessageType.Info);
+            SendMessage(Resources.MessageBackup, MessageType.Info);
             SelfHealing selfHealing = new SelfHealing(acc);
             if (!selfHealing.IsHealed)
             {
@@ -828,7 +826,7 @@ namespace DorbeVex.SAgent
 
             ApplyRemotePolicyIfRequired(acc);
 
-            List<DataUnit> dataunitslist = _backsetRepository.LoadUnits(acc.Login, backupOption);
+            List<DataUnit> dataunitslist = _backupsetRepository.LoadUnits(acc.Login, backupOption);
             AddShareToConRepositoryBasedOnUNCpaths(acc.Login, dataunitslist);
 
             if (backupOption.Has(BackupOption.StateOfSystem))
@@ -850,7 +848,7 @@ namespace DorbeVex.SAgent
                 List<DataUnit> filesMarkedToPurge = dataunitslist.Where(du => du.BackupOption.Has(BackupOption.PurgeOldVersions) && du.Exists() && du.CanAccess()).ToList();
                 if (filesMarkedToPurge.Count > 0)
                 {
-                    SendMessageAndLog(Resources.MessageStartPurgingOldVersions, MessageType.Info);
+                    SendMessage(Resources.MessageStartPurgingOldVersions, MessageType.Info);
 
                     filesWithException = filesMarkedToPurge.Count;
 
@@ -861,7 +859,7 @@ namespace DorbeVex.SAgent
             {
                 String msg = String.Format("Error in purging old versions (files affected {0}). {1}", filesWithException, ex.Message);
                 Log.Error(ex, msg);
-                SendMessageAndLog(msg, MessageType.Warning);
+                SendMessage(msg, MessageType.Warning);
             }
 
 
@@ -892,9 +890,9 @@ namespace DorbeVex.SAgent
                 {
                     //Applying SmartScanner settings
                     ScanSettingsRepository repository = new ScanSettingsRepository(account, Common.DB.DB.Config());
-                    SmartScannerSettings ss = repository.Load() ?? repository.New();
-                    ss.RefreshFromPolicy(policy);
-                    repository.Save(ss);
+                    SmartScannerSettings smartScannerSettings = repository.Load() ?? repository.New();
+                    smartScannerSettings.RefreshFromPolicy(policy);
+                    repository.Save(smartScannerSettings);
 
                     //Applying Scheduler settings
                     WindowsCredentials credentials = GetWindowsCredentials(policy);
@@ -971,7 +969,7 @@ namespace DorbeVex.SAgent
                 return;
             }
 
-            SendMessageAndLog(Resources.MessageScanning, MessageType.Info);
+            SendMessage(Resources.MessageScanning, MessageType.Info);
             if (_agentStatus == AgentStatus.Cancel)
             {
                 return;
@@ -991,23 +989,23 @@ namespace DorbeVex.SAgent
 
             // Paths already in the backup set and image-stream paths are excluded, so files are
             // not uploaded twice.
-            foreach (DataUnit sc in dataunitslist)
+            foreach (DataUnit unit in dataunitslist)
             {
-                scanner.SmartScannerSettings.ExcludeFromResults(sc.WeakPath);
+                scanner.SmartScannerSettings.ExcludeFromResults(unit.WeakPath);
             }
 
-            foreach (String s in ImageStreamRepository.Load(acc.Login))
+            foreach (String path in ImageStreamRepository.Load(acc.Login))
             {
-                scanner.SmartScannerSettings.ExcludeFromResults(s);
+                scanner.SmartScannerSettings.ExcludeFromResults(path);
             }
 
             long filesCount = scanner.SmartScannerSettings.SmartScannerFilesCount;
-            SendMessageAndLog(String.Format(Resources.MessageGatheredFilesCountForSmarScannerBackup, filesCount), MessageType.Info);
+            SendMessage(String.Format(Resources.MessageGatheredFilesCountForSmarScannerBackup, filesCount), MessageType.Info);
             if (filesCount > 0)
             {
                 String msg = String.Format(Resources.MessageStartingSmarScannerBackup, filesCount);
                 Log.Info(msg);
-                SendMessageAndLog(msg, MessageType.Info);
+                SendMessage(msg, MessageType.Info);
                 _stopEvent.WaitOne();
                 
                 UploadBackupsetFiles(new SmartScannerFilter(acc.Login), scanner.SmartScannerSettings.ScannedFiles);
@@ -1042,7 +1040,7 @@ namespace DorbeVex.SAgent
             }
         }
 
-        private List<DataUnit> LoadReUploadsFile(String userName, String Password)
+        private List<DataUnit> LoadReUploadsFile(String userName, String password)
         {
             List<DataUnit> duList = new List<DataUnit>();
 
@@ -1055,7 +1053,7 @@ namespace DorbeVex.SAgent
                                                                           FileId = _reuploadFileId,
                                                                           FilesCount = 5000,
                                                                           UserName = userName,
-                                                                          Password = Password,
+                                                                          Password = password,
                                                                           SystemName = Environment.MachineName
                                                                       };
 
@@ -1114,17 +1112,17 @@ namespace DorbeVex.SAgent
 
             do
             {
-                List<DataUnit> tempList = new List<DataUnit>();
+                List<DataUnit> filesToUpload = new List<DataUnit>();
                 Int64 estimatedPackageSize = 0;
 
                 // Get the list of batches and back them up individually
                 foreach (DataUnit unit in batcher.GetNext())
                 {
-                    ContainerDataUnit cont = unit as ContainerDataUnit;
+                    ContainerDataUnit container = unit as ContainerDataUnit;
 
                     // A null cast result (a unit that is not a ContainerDataUnit) is still passed
                     // to the filter, so every ISelectionPredicate here has to accept null.
-                    if (!backupsetFilter.IsSelected(cont))
+                    if (!backupsetFilter.IsSelected(container))
                     {
                         continue;
                     }
@@ -1132,7 +1130,7 @@ namespace DorbeVex.SAgent
                     Int32 errorCount = 0;
 
                     // Quick enumeration on terminal size which should be fast
-                    BatchSizeOrderedEnumerable mini = new BatchSizeOrderedEnumerable(unit.WalkOnTerminals(), 5000);
+                    BatchSizeOrderedEnumerable terminalBatcher = new BatchSizeOrderedEnumerable(unit.WalkOnTerminals(), 5000);
 
                     // The pause check happens once per unit, before its files are enumerated.
                     // Packages also wait in AssemblePackageAndUpload.
@@ -1143,7 +1141,7 @@ namespace DorbeVex.SAgent
                         {
                             break;
                         }
-                        foreach (BackupsetFile file in mini.GetNext())
+                        foreach (BackupsetFile file in terminalBatcher.GetNext())
                         {
                             if (file.Exists() && backupsetFilter.IsSupportedFileForBackup(file.DotExtension))
                             {
@@ -1153,27 +1151,27 @@ namespace DorbeVex.SAgent
                                 }
 
                                 // Only do this test if filesToUpload.Count > 0
-                                Boolean packageIsBig = tempList.Count > 0 &&
+                                Boolean packageIsBig = filesToUpload.Count > 0 &&
                                                        (file.Size > maxFileSizeInBatch ||
                                                         estimatedPackageSize + file.Size >= maxUncompressedBatchSize ||
-                                                        !(tempList.Count < maxFilesPerBatch));
+                                                        !(filesToUpload.Count < maxFilesPerBatch));
 
                                 if (packageIsBig) // Upload it
                                 {
-                                    if (!AssemblePackageAndUpload(tempList))
+                                    if (!AssemblePackageAndUpload(filesToUpload))
                                     {
                                         errorCount++;
                                     }
 
-                                    tempList = new List<DataUnit>();
+                                    filesToUpload = new List<DataUnit>();
                                     estimatedPackageSize = 0;
                                 }
 
-                                tempList.Add(file);
+                                filesToUpload.Add(file);
                                 estimatedPackageSize += file.Size;
                             }
                         }
-                    } while (mini.HasMoreItems);
+                    } while (terminalBatcher.HasMoreItems);
                     
                     if (errorCount > 0)
                     {
@@ -1200,9 +1198,9 @@ namespace DorbeVex.SAgent
                 // Whatever is left after the last batch is uploaded here. This happens on every
                 // pass of the outer loop, so a package never spans two batches of the outer
                 // enumerator.
-                if (tempList.Count > 0)
+                if (filesToUpload.Count > 0)
                 {
-                    AssemblePackageAndUpload(tempList);
+                    AssemblePackageAndUpload(filesToUpload);
                 }
 
             } while (batcher.HasMoreItems);
@@ -1229,19 +1227,19 @@ namespace DorbeVex.SAgent
             catch (Exception ex)
             {
                 Log.Error(ex, "Uploading backup set files");
-                SendMessageAndLog(ex is EndpointNotFoundException ? Resources.EndPointNotFound : ex.Message, MessageType.Error);
+                SendMessage(ex is EndpointNotFoundException ? Resources.EndPointNotFound : ex.Message, MessageType.Error);
                 return false;
             }
         }
 
-        private void SendMessageAndLog(String message, MessageType type = MessageType.Info)
+        private void SendMessage(String message, MessageType type = MessageType.Info)
         {
-            OnAgentStatusChanged(agentMonitor => agentMonitor.Notify(type, message));
+            NotifyMonitors(agentMonitor => agentMonitor.Notify(type, message));
         }
 
-        private void SendProgressAndLog(String filename, Int64 progress, Int64 total, String action)
+        private void SendProgress(String filename, Int64 progress, Int64 total, String action)
         {
-            OnAgentStatusChanged(o => o.Progress(filename, progress, total, action));
+            NotifyMonitors(o => o.Progress(filename, progress, total, action));
         }
 
         /// <summary>
@@ -1250,7 +1248,7 @@ namespace DorbeVex.SAgent
         /// fails because its channel is gone, is dropped. Other exceptions thrown by a monitor are
         /// logged and swallowed.
         /// </summary>
-        private void OnAgentStatusChanged(Action<IAgentMonitor> act)
+        private void NotifyMonitors(Action<IAgentMonitor> act)
         {
             lock (_syncRoot)
             {
@@ -1311,7 +1309,7 @@ namespace DorbeVex.SAgent
             {
                 if (unit != null && IsEnabled())
                 {
-                    _agent.SendProgressAndLog(unit.Path, progress, total, action);
+                    _agent.SendProgress(unit.Path, progress, total, action);
                 }
             }
 
@@ -1319,7 +1317,7 @@ namespace DorbeVex.SAgent
             {
                 if (IsEnabled())
                 {
-                    _agent.SendMessageAndLog(message, type: type);
+                    _agent.SendMessage(message, type: type);
                 }
             }
 

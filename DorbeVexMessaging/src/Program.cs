@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 static class Program
 {
-    static MessageForm _Listener;
+    static MessageForm _window;
     static bool _Debug;
     static bool _suppressed;
     static ILog _logger;
@@ -55,18 +55,18 @@ static class Program
         var one = 2 * 60 * 60 * 1000;//2 hour
         // With "testing" the first check waits two hours; otherwise it runs at once, then every
         // _intervalTime milliseconds. The timer starts when the window has loaded, so a check
-        // never finds _timer or _Listener unset, nor the window without its handle.
+        // never finds _timer or _window unset, nor the window without its handle.
         var dueTime = args.Count(arg => arg.Equals("testing", StringComparison.InvariantCultureIgnoreCase)) > 0 ? one : 0;
         _timer = new System.Threading.Timer(CheckForMessages);
 
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
 
-        _Listener = new MessageForm();
-        _Listener.Load += _window_Load;
-        _Listener.Load += (sender, e) => _timer.Change(dueTime, _intervalTime);
+        _window = new MessageForm();
+        _window.Load += _window_Load;
+        _window.Load += (sender, e) => _timer.Change(dueTime, _intervalTime);
 
-        Application.Run(_Listener);
+        Application.Run(_window);
     }
 
     private static void _window_Load(object sender, EventArgs e)
@@ -210,7 +210,7 @@ static class Program
                 _intervalTime = result.CheckFrequencyInHours * 60 * 60 * 1000L;
             }
             // The check runs on the timer thread; the window and its browser are used on their UI thread.
-            _Listener.Invoke(new Action(() => _Listener.ShowMessage(result)));
+            _window.Invoke(new Action(() => _window.ShowMessage(result)));
         }
         finally
         {

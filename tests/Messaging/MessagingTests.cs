@@ -67,7 +67,7 @@ namespace DorbeVex.Tests.Messaging
         /// </summary>
         private static MessageForm Window()
         {
-            var form = (MessageForm)Field(Program, "_Listener");
+            var form = (MessageForm)Field(Program, "_window");
             if (form == null)
             {
                 var made = new ManualResetEvent(false);
@@ -76,7 +76,7 @@ namespace DorbeVex.Tests.Messaging
                 ui.Start();
                 made.WaitOne();
             }
-            return (MessageForm)Field(Program, "_Listener", form);
+            return (MessageForm)Field(Program, "_window", form);
         }
 
         /// <summary>

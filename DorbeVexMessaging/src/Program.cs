@@ -52,11 +52,11 @@ static class Program
         Application.ApplicationExit += Application_ApplicationExit;
 
         _repository = new DorbeVex.Client.Library.Repositories.AccountRepository(DorbeVex.Common.DB.DB.Config());
-        var one = 2 * 60 * 60 * 1000;//2 hour
+        var twoHours = 2 * 60 * 60 * 1000;//2 hour
         // With "testing" the first check waits two hours; otherwise it runs at once, then every
         // _intervalTime milliseconds. The timer starts when the window has loaded, so a check
         // never finds _timer or _window unset, nor the window without its handle.
-        var dueTime = args.Count(arg => arg.Equals("testing", StringComparison.InvariantCultureIgnoreCase)) > 0 ? one : 0;
+        var dueTime = args.Count(arg => arg.Equals("testing", StringComparison.InvariantCultureIgnoreCase)) > 0 ? twoHours : 0;
         _timer = new System.Threading.Timer(CheckForMessages);
 
         Application.EnableVisualStyles();
@@ -73,17 +73,17 @@ static class Program
     {
         if (_Debug)
         {
-            var timer = new Thread(ShowTimeShow);
+            var thread = new Thread(ShowLogForm);
 
-            timer.Start();
+            thread.Start();
         }
     }
 
-    static void ShowTimeShow()
+    static void ShowLogForm()
     {
-        var time = new LogForm("xxxxxxx" + TimeSpan.FromMilliseconds(_intervalTime).ToReadableString());
+        var logForm = new LogForm("xxxxxxx" + TimeSpan.FromMilliseconds(_intervalTime).ToReadableString());
 
-        Application.Run(time);
+        Application.Run(logForm);
     }
 
     static void Application_ApplicationExit(object sender, EventArgs e)
@@ -114,13 +114,13 @@ static class Program
             // one in _message.
             if (!MessageForm.IsShown())
             {
-                var exectedAccount = Config.Instance.LastLogin;
+                var account = Config.Instance.LastLogin;
 
-                LogForm.SetStatus(exectedAccount);
+                LogForm.SetStatus(account);
 
-                GetLogger().Debug(string.Format("Current backup account {0}", exectedAccount));
+                GetLogger().Debug(string.Format("Current backup account {0}", account));
 
-                CompareMessageContent(exectedAccount, _repository.GetAccountPassword(exectedAccount));
+                CompareMessageContent(account, _repository.GetAccountPassword(account));
             }
             else
             {

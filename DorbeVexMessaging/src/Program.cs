@@ -159,18 +159,15 @@ static class Program
 
             try
             {
-                var lastBackupTime = _repository.LastBackupTime(userName);
                 // The repository returns DateTime.MinValue when there is no backup; that is sent
                 // to the service as null.
-                DateTime? lastBackupDate = lastBackupTime;
+                DateTime? lastBackupDate = _repository.LastBackupTime(userName);
                 if (lastBackupDate == DateTime.MinValue)
                 {
                     lastBackupDate = null;
                 }
 
-                var channel = wsClient.Channel;
-
-                result = channel.GetMessage(new VALSAFEN.Contracts.Infiniscale.ClientMessaging.GetMessageRequest()
+                result = wsClient.Channel.GetMessage(new VALSAFEN.Contracts.Infiniscale.ClientMessaging.GetMessageRequest()
                 {
                     ClientTime = DateTime.Now,
 
@@ -241,8 +238,7 @@ static class Program
     {
         try
         {
-            var exception = (Exception)e.ExceptionObject;
-            GetLogger().Fatal(exception, "Application_ThreadException");
+            GetLogger().Fatal((Exception)e.ExceptionObject, "Application_ThreadException");
         }
         finally
         {
@@ -256,8 +252,7 @@ static class Program
     {
         try
         {
-            var exception = e.Exception;
-            GetLogger().Fatal(exception, "Application_ThreadException");
+            GetLogger().Fatal(e.Exception, "Application_ThreadException");
         }
         finally
         {

@@ -10,27 +10,27 @@ public static class TimeSpanFormatter
 {
     public static string ToReadableString(this TimeSpan d)
     {
-        var sb = new List<string>();
+        var parts = new List<string>();
         if (d.Days != 0)
         {
-            sb.Add(string.Format("{0}天", d.Days));
+            parts.Add(string.Format("{0}天", d.Days));
         }
         if (d.Hours != 0)
         {
-            sb.Add(string.Format("{0}时", d.Hours));
+            parts.Add(string.Format("{0}时", d.Hours));
         }
         if (d.Minutes != 0)
         {
-            sb.Add(string.Format("{0}分", d.Minutes));
+            parts.Add(string.Format("{0}分", d.Minutes));
         }
         if (d.Seconds != 0)
         {
-            sb.Add(string.Format("{0}秒", d.Seconds));
+            parts.Add(string.Format("{0}秒", d.Seconds));
         }
         if (d.Milliseconds != 0)
         {
-            sb.Add(string.Format("{0}毫秒", d.Milliseconds));
+            parts.Add(string.Format("{0}毫秒", d.Milliseconds));
         }
-        return string.Join(" ", sb.ToArray());
+        return string.Join(" ", parts.ToArray());
     }
 }

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 static class Program
 {
-    static MessageForm _Listener;
+    static MessageForm _window;
     static bool _Debug;
     static bool _suppressed;
     static ILog _logger;
@@ -52,38 +52,38 @@ static class Program
         Application.ApplicationExit += Application_ApplicationExit;
 
         _repository = new DorbeVex.Client.Library.Repositories.AccountRepository(DorbeVex.Common.DB.DB.Config());
-        var one = 2 * 60 * 60 * 1000;//2 hour
+        var twoHours = 2 * 60 * 60 * 1000;//2 hour
         // With "testing" the first check waits two hours; otherwise it runs at once, then every
         // _intervalTime milliseconds. The timer starts when the window has loaded, so a check
-        // never finds _timer or _Listener unset, nor the window without its handle.
-        var dueTime = args.Count(arg => arg.Equals("testing", StringComparison.InvariantCultureIgnoreCase)) > 0 ? one : 0;
+        // never finds _timer or _window unset, nor the window without its handle.
+        var dueTime = args.Count(arg => arg.Equals("testing", StringComparison.InvariantCultureIgnoreCase)) > 0 ? twoHours : 0;
         _timer = new System.Threading.Timer(CheckForMessages);
 
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
 
-        _Listener = new MessageForm();
-        _Listener.Load += _window_Load;
-        _Listener.Load += (sender, e) => _timer.Change(dueTime, _intervalTime);
+        _window = new MessageForm();
+        _window.Load += _window_Load;
+        _window.Load += (sender, e) => _timer.Change(dueTime, _intervalTime);
 
-        Application.Run(_Listener);
+        Application.Run(_window);
     }
 
     private static void _window_Load(object sender, EventArgs e)
     {
         if (_Debug)
         {
-            var timer = new Thread(ShowTimeShow);
+            var thread = new Thread(ShowLogForm);
 
-            timer.Start();
+            thread.Start();
         }
     }
 
-    static void ShowTimeShow()
+    static void ShowLogForm()
     {
-        var time = new LogForm("xxxxxxx" + TimeSpan.FromMilliseconds(_intervalTime).ToReadableString());
+        var logForm = new LogForm("xxxxxxx" + TimeSpan.FromMilliseconds(_intervalTime).ToReadableString());
 
-        Application.Run(time);
+        Application.Run(logForm);
     }
 
     static void Application_ApplicationExit(object sender, EventArgs e)
@@ -114,13 +114,13 @@ static class Program
             // one in _message.
             if (!MessageForm.IsShown())
             {
-                var exectedAccount = Config.Instance.LastLogin;
+                var account = Config.Instance.LastLogin;
 
-                LogForm.SetStatus(exectedAccount);
+                LogForm.SetStatus(account);
 
-                GetLogger().Debug(string.Format("Current backup account {0}", exectedAccount));
+                GetLogger().Debug(string.Format("Current backup account {0}", account));
 
-                CompareMessageContent(exectedAccount, _repository.GetAccountPassword(exectedAccount));
+                CompareMessageContent(account, _repository.GetAccountPassword(account));
             }
             else
             {
@@ -159,18 +159,15 @@ static class Program
 
             try
             {
-                var lastBackupTime = _repository.LastBackupTime(userName);
                 // The repository returns DateTime.MinValue when there is no backup; that is sent
                 // to the service as null.
-                DateTime? lastBackupDate = lastBackupTime;
+                DateTime? lastBackupDate = _repository.LastBackupTime(userName);
                 if (lastBackupDate == DateTime.MinValue)
                 {
                     lastBackupDate = null;
                 }
 
-                var channel = wsClient.Channel;
-
-                result = channel.GetMessage(new VALSAFEN.Contracts.Infiniscale.ClientMessaging.GetMessageRequest()
+                result = wsClient.Channel.GetMessage(new VALSAFEN.Contracts.Infiniscale.ClientMessaging.GetMessageRequest()
                 {
                     ClientTime = DateTime.Now,
 
@@ -210,7 +207,7 @@ static class Program
                 _intervalTime = result.CheckFrequencyInHours * 60 * 60 * 1000L;
             }
             // The check runs on the timer thread; the window and its browser are used on their UI thread.
-            _Listener.Invoke(new Action(() => _Listener.ShowMessage(result)));
+            _window.Invoke(new Action(() => _window.ShowMessage(result)));
         }
         finally
         {
@@ -241,8 +238,7 @@ static class Program
     {
         try
         {
-            var exception = (Exception)e.ExceptionObject;
-            GetLogger().Fatal(exception, "Application_ThreadException");
+            GetLogger().Fatal((Exception)e.ExceptionObject, "Application_ThreadException");
         }
         finally
         {
@@ -256,8 +252,7 @@ static class Program
     {
         try
         {
-            var exception = e.Exception;
-            GetLogger().Fatal(exception, "Application_ThreadException");
+            GetLogger().Fatal(e.Exception, "Application_ThreadException");
         }
         finally
         {

@@ -44,9 +44,9 @@ namespace DorbeVex.Api
 
             // The quota is checked against the new selection plus what is already backed up; for
             // example 3 GB selected with 8 GB used is checked as 11 GB.
-            bool isAllowdSize = account.IsAllowedToBackup(backupsetSize + usedSpace);
+            bool isAllowedSize = account.IsAllowedToBackup(backupsetSize + usedSpace);
 
-            if (isAllowdSize == false)
+            if (isAllowedSize == false)
             {
                 using (
                     FrmTooMuchDataToBackUp fPrompt = new FrmTooMuchDataToBackUp(account, backupsetSize,
@@ -59,15 +59,15 @@ namespace DorbeVex.Api
             }
 
             // get lost network connections
-            var uncPathes = new List<string>();
+            var uncPaths = new List<string>();
             // Only share roots are collected, so one credential prompt covers every selected path
             // on that share.
-            uncPathes.AddRange(GetNetworkLocationsFrom(filesList));
-            uncPathes.AddRange(GetNetworkLocationsFrom(folderList).Except(uncPathes));
+            uncPaths.AddRange(GetNetworkLocationsFrom(filesList));
+            uncPaths.AddRange(GetNetworkLocationsFrom(folderList).Except(uncPaths));
 
-            var faildRestoreNetConnections = new List<string>();
+            var failedRestoreNetConnections = new List<string>();
 
-            foreach (string uncPath in uncPathes)
+            foreach (string uncPath in uncPaths)
             {
                 // Roots with credentials already stored for this user are not asked for again.
                 if (!netRepository.Contains(uncPath, username))
@@ -81,15 +81,15 @@ namespace DorbeVex.Api
                     {
                         // Roots whose prompt was cancelled are collected so their paths can be
                         // removed before saving.
-                        faildRestoreNetConnections.Add(uncPath);
+                        failedRestoreNetConnections.Add(uncPath);
                     }
                 }
             }
 
-            if (faildRestoreNetConnections.Count > 0)
+            if (failedRestoreNetConnections.Count > 0)
             {
-                ExcludeNetFilesAndFolders(faildRestoreNetConnections, filesList);
-                ExcludeNetFilesAndFolders(faildRestoreNetConnections, folderList);
+                ExcludeNetFilesAndFolders(failedRestoreNetConnections, filesList);
+                ExcludeNetFilesAndFolders(failedRestoreNetConnections, folderList);
             }
 
             // Everything may have been excluded above; with nothing left there is no backup to
@@ -108,9 +108,9 @@ namespace DorbeVex.Api
         /// <summary>
         /// Iterates over a copy because matching paths are removed from the list in place.
         /// </summary>
-        private static void ExcludeNetFilesAndFolders(List<string> failedNetConnections, List<string> pathes)
+        private static void ExcludeNetFilesAndFolders(List<string> failedNetConnections, List<string> paths)
         {
-            foreach (string path in pathes.ToArray())
+            foreach (string path in paths.ToArray())
             {
                 if (path.IsUnc())
                 {
@@ -122,7 +122,7 @@ namespace DorbeVex.Api
                         if (string.Equals(Path.GetPathRoot(path), failedNetConnection, StringComparison.OrdinalIgnoreCase))
                         {
                             // exclude
-                            pathes.Remove(path);
+                            paths.Remove(path);
                         }
                     }
                 }
@@ -142,10 +142,10 @@ namespace DorbeVex.Api
         }
 
 
-        private static IEnumerable<string> GetNetworkLocationsFrom(IEnumerable<string> pathes)
+        private static IEnumerable<string> GetNetworkLocationsFrom(IEnumerable<string> paths)
         {
             var list = new List<string>();
-            foreach (string path in pathes)
+            foreach (string path in paths)
             {
                 if (path.IsUnc())
                 {
@@ -168,8 +168,8 @@ namespace DorbeVex.Api
         /// </summary>
         private static Account GetAccount()
         {
-            var p = new AccountRepository(DB.Config());
-            IList<string> logins = p.GetAllLogins();
+            var accountRepository = new AccountRepository(DB.Config());
+            IList<string> logins = accountRepository.GetAllLogins();
             if (logins.Count == 0)
             {
                 VALSAFENMessageBox.Show(null,
@@ -203,7 +203,7 @@ namespace DorbeVex.Api
                 }
             }
 
-            return p.Load(login);
+            return accountRepository.Load(login);
         }
     }
 }

@@ -174,9 +174,9 @@ namespace DorbeVex.Api.Online.Backup
             string ret = string.Empty;
             try
             {
-                int firstP = templateUserPath.IndexOf('%');
-                int secondP = templateUserPath.IndexOf('%', firstP + 1);
-                string templateUsername = templateUserPath.Substring(firstP + 1, secondP - firstP - 1);
+                int firstPercent = templateUserPath.IndexOf('%');
+                int secondPercent = templateUserPath.IndexOf('%', firstPercent + 1);
+                string templateUsername = templateUserPath.Substring(firstPercent + 1, secondPercent - firstPercent - 1);
 
                 string usersPath = System.Environment.GetEnvironmentVariable("USERPROFILE");
                 string currentUsername = System.Environment.GetEnvironmentVariable("USERNAME");
@@ -228,9 +228,9 @@ namespace DorbeVex.Api.Online.Backup
             return clientApi.SetScanSettings(scanSettings);
         }
 
-        public ResultCode CreateScheduleTask(string daily, string hourly, string user, string password, bool isIsnteractive)
+        public ResultCode CreateScheduleTask(string daily, string hourly, string user, string password, bool isInteractive)
         {
-            return clientApi.CreateScheduleTask( daily,  hourly,  user,  password,  isIsnteractive);
+            return clientApi.CreateScheduleTask( daily,  hourly,  user,  password,  isInteractive);
         }
 
         #endregion
@@ -262,7 +262,7 @@ namespace DorbeVex.Api.Online.Backup
                     {
                         // The listing is used only as an existence and access probe; the result is
                         // thrown away.
-                        string[] allfiles = Directory.GetFiles(folder);
+                        Directory.GetFiles(folder);
                     }
                     catch (UnauthorizedAccessException uaEx)
                     {

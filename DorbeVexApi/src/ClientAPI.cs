@@ -349,9 +349,9 @@ namespace DorbeVex.Api
             DateTime result = DateTime.MinValue;
             try
             {
-                string[] ps = time.Split(':');
+                string[] parts = time.Split(':');
                 DateTime now = DateTime.Now;
-                result = new DateTime(now.Year, now.Month, now.Day, int.Parse(ps[0]), int.Parse(ps[1]), 0);
+                result = new DateTime(now.Year, now.Month, now.Day, int.Parse(parts[0]), int.Parse(parts[1]), 0);
             }
             catch (Exception e)
             {

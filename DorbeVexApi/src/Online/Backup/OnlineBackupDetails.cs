@@ -35,7 +35,7 @@ namespace DorbeVex.Api.Online.Backup
         /// Holds kilobytes sent, while SizeOfCurrentPackage has no unit stated, so do not compare
         /// the two without checking units.
         /// </summary>
-        long kBytesOfCurrentPackageTrasferred;
+        long kBytesOfCurrentPackageTransferred;
         
         #endregion
 
@@ -91,8 +91,8 @@ namespace DorbeVex.Api.Online.Backup
 
         public long KBytesOfCurrentPackageTrasferred
         {
-            get { return kBytesOfCurrentPackageTrasferred; }
-            set { kBytesOfCurrentPackageTrasferred = value; }
+            get { return kBytesOfCurrentPackageTransferred; }
+            set { kBytesOfCurrentPackageTransferred = value; }
         }
         
         #endregion

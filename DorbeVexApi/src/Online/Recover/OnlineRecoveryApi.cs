@@ -224,11 +224,10 @@ namespace DorbeVex.Api.Online.Recover
             try
             {
                 RecoveryService service = RecoveryService.Get(Account);
-                bool result = service.StopRefresh();
 
                 // False means no refresh was running, which is reported as NothingToStop rather
                 // than as an error.
-                if (!result)
+                if (!service.StopRefresh())
                 {
                     return ResultCode.NothingToStop;
                 }

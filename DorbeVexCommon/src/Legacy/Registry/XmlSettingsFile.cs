@@ -9,15 +9,15 @@ namespace DorbeVex.Common.Legacy.Registry
 {
     internal sealed class XmlSettingsFile : XmlFile
     {
-        private Dictionary<string, string> al;
+        private Dictionary<string, string> settings;
 
         public XmlSettingsFile(string path, ILog logger) : base(path, logger) { }
 
         public override T GetValue<T>(string name)
         {
-            // The lookup is built only on the first call. If the section is missing, al stays
+            // The lookup is built only on the first call. If the section is missing, settings stays
             // null, so the next call searches again.
-            if (al == null)
+            if (settings == null)
             {
                 try
                 {
@@ -28,7 +28,7 @@ namespace DorbeVex.Common.Legacy.Registry
                         return default(T);
                     }
 
-                    al = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
                     using (XmlNodeReader reader = new XmlNodeReader(attributesElement))
                     {
@@ -39,7 +39,7 @@ namespace DorbeVex.Common.Legacy.Registry
                             string value = reader.GetAttribute(i.br(-741519267));
                             // Entries without a name are skipped. A repeated name keeps the last
                             // value, and names match regardless of case.
-                            if (!String.IsNullOrEmpty(key)) al[key] = value;
+                            if (!String.IsNullOrEmpty(key)) settings[key] = value;
                         }
                     }
                 }
@@ -53,7 +53,7 @@ namespace DorbeVex.Common.Legacy.Registry
             string str;
             // An unknown name leaves str null, which the conversion either returns as null or
             // rejects into the catch.
-            al.TryGetValue(name, out str);
+            settings.TryGetValue(name, out str);
 
             try
             {

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 
 namespace DorbeVex.Common {
     /// <summary>
-    /// Dictionary capped at CirculeSize entries. When full, adding a key evicts the oldest added
+    /// Dictionary capped at CircleSize entries. When full, adding a key evicts the oldest added
     /// key in insertion order; reads do not refresh an entry's age.
     /// </summary>
     public class CircularDictionary<TKey, TValue> : IDictionary<TKey, TValue> {
-        public CircularDictionary(uint circuleSize) {
-            CirculeSize = circuleSize;
+        public CircularDictionary(uint circleSize) {
+            CircleSize = circleSize;
             _dictionary = new Dictionary<TKey, TValue>();
             _icollection = _dictionary;
             _ienum = _dictionary;
@@ -17,7 +17,7 @@ namespace DorbeVex.Common {
 
         public event Action<TValue> ValueRemoved;
 
-        public uint CirculeSize {
+        public uint CircleSize {
             get;
             private set;
         }
@@ -45,7 +45,7 @@ namespace DorbeVex.Common {
 
         void ICollection<KeyValuePair<TKey, TValue>>.Add(KeyValuePair<TKey, TValue> item) {
             // Eviction through this path never raises ValueRemoved.
-            if(_queue.Count == CirculeSize) {
+            if(_queue.Count == CircleSize) {
                 _dictionary.Remove(_queue.Dequeue());
             }
 
@@ -76,18 +76,18 @@ namespace DorbeVex.Common {
         public void Add(TKey key, TValue value) {
             // Eviction happens before the duplicate-key check. Adding an existing key when full
             // drops the oldest entry, then throws from Dictionary.Add.
-            if(_queue.Count == CirculeSize) {
+            if(_queue.Count == CircleSize) {
                 var oldKey = _queue.Dequeue();
                 // The handler is copied to a local so a concurrent unsubscribe cannot null it
                 // between the check and the call. The handler receives the value after it is
                 // already removed.
-                var k = ValueRemoved;
+                var handler = ValueRemoved;
 
-                if(k != null) {
-                    var v = _dictionary[oldKey];
+                if(handler != null) {
+                    var removedValue = _dictionary[oldKey];
 
                     _dictionary.Remove(oldKey);
-                    k(v);
+                    handler(removedValue);
                 }
                 else {
                     _dictionary.Remove(oldKey);

@@ -19,16 +19,15 @@ internal sealed class XmlConfigStore {
     private static readonly object SyncRoot = new Object();
     protected internal string GetSetting(string key) {
         string value = string.Empty;
-        object syncObject;
         // The lock object is static, so every store instance shares it and reads on separate
         // instances wait for each other.
-        Monitor.Enter(syncObject = SyncRoot);
+        Monitor.Enter(SyncRoot);
         try {
             // A missing key or a stored null both come back as an empty string, never null.
             if (this.settings.ContainsKey(key))
                 value = ToStringOrEmpty(settings[key]);
         } finally {
-            Monitor.Exit(syncObject);
+            Monitor.Exit(SyncRoot);
         }
         return value;
     }
@@ -71,7 +70,7 @@ internal sealed class XmlConfigStore {
         // Parsing uses the culture named in resources, not the thread's culture, so a value reads
         // the same on every machine. Unparsable or empty text gives 0.
         if (!decimal.TryParse(GetSetting(key), NumberStyles.Number, CultureInfo.CreateSpecificCulture(DorbeVex.Common.Resources.DefaultCulture), out value))
-            value = new decimal(0);
+            value = 0m;
         return value;
     }
 
@@ -94,7 +93,7 @@ internal sealed class XmlConfigStore {
                 try {
                     while (reader.Read()) {
                         if (reader.NodeType == XmlNodeType.Element) {
-                            if (!(reader.Name != DorbeVex.Common.Resources.StandardConfigFile_ItemElement)) {
+                            if (reader.Name == DorbeVex.Common.Resources.StandardConfigFile_ItemElement) {
                                 string name = reader.GetAttribute(DorbeVex.Common.Resources.StandardConfigFile_ItemElement_Name);
                                 string value = reader.GetAttribute(DorbeVex.Common.Resources.StandardConfigFile_ItemElement_Value);
                                 // Items without a name are skipped. A repeated name keeps the last
@@ -110,7 +109,7 @@ internal sealed class XmlConfigStore {
                 }
             }
         } catch (Exception ex) {
-            DorbeVex.Common.SysLog.Error(ex, DorbeVex.Common.Resources.MB_ConfigurationFileErrorText, new object[0]);
+            DorbeVex.Common.SysLog.Error(ex, DorbeVex.Common.Resources.MB_ConfigurationFileErrorText);
             // The error is logged and then rethrown with its original stack.
             throw;
         }
@@ -127,7 +126,7 @@ internal sealed class SqliteDatabaseAdapter : DorbeVex.Common.DB.IDatabaseAdapte
 
     public SqliteDatabaseAdapter(string databasePath) {
         DorbeVex.Common.Guard.AgainstNullOrEmpty(databasePath, DorbeVex.Common.Resources.Exceptions_SQLiteAdapter_Connection_Param_Connection);
-        this.connectionString = string.Format(DorbeVex.Common.Resources.DB_Connection_String_SQLite, (object) databasePath);
+        this.connectionString = string.Format(DorbeVex.Common.Resources.DB_Connection_String_SQLite, databasePath);
     }
 
     public IDbConnection Connection() {
@@ -152,7 +151,7 @@ internal sealed class SqliteDatabaseAdapter : DorbeVex.Common.DB.IDatabaseAdapte
         using (IDbConnection conn = this.Connection()) {
             conn.Open();
             IDbCommand cmd = conn.CreateCommand();
-            cmd.CommandText = string.Format(DorbeVex.Common.Resources.DB_ColumnExists_SQLite, (object) table);
+            cmd.CommandText = string.Format(DorbeVex.Common.Resources.DB_ColumnExists_SQLite, table);
             using (IDataReader reader = cmd.ExecuteReader()) {
                 while (reader.Read()) {
                     // The match ignores case, because SQLite identifiers are case-insensitive.
@@ -172,7 +171,7 @@ internal sealed class SqliteDatabaseAdapter : DorbeVex.Common.DB.IDatabaseAdapte
         if (string.IsNullOrEmpty(tableName))
             throw new ArgumentNullException(DorbeVex.Common.Resources.Exceptions_SQLiteAdapter_RowIDQuery_Param_TableName);
         EnsureSafeIdentifier(tableName);
-        return string.Format(DorbeVex.Common.Resources.DB_Query_RowID_SQLite, (object) tableName);
+        return string.Format(DorbeVex.Common.Resources.DB_Query_RowID_SQLite, tableName);
     }
 
     private static void EnsureSafeIdentifier(string name) {
@@ -214,7 +213,7 @@ namespace DorbeVex.Common {
         }
         public void With<TException>(string message) where TException: Exception {
             if (this.shouldThrow)
-                throw (TException) Activator.CreateInstance(typeof (TException), (object) message);
+                throw (TException) Activator.CreateInstance(typeof (TException), message);
         }
     }
 }

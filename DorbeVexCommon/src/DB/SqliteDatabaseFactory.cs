@@ -85,7 +85,7 @@ namespace DorbeVex.Common.DB
         /// <returns>A database for application configuration to use.</returns>
         public IDatabase NewConfigDatabase()
         {
-            return CreateSqlLiteDatabase(Path.Combine(rootPath, configDbFileName), new DbSchemaConfig(), log);
+            return CreateSqliteDatabase(Path.Combine(rootPath, configDbFileName), new DbSchemaConfig(), log);
         }
 
         /// <summary>
@@ -96,9 +96,7 @@ namespace DorbeVex.Common.DB
         {
             if (!string.IsNullOrEmpty(recoverDbFileName))
             {
-                IDatabase db = CreateSqlLiteDatabase(Path.Combine(rootPath, recoverDbFileName), new DbSchemaRecover(), log);
-
-                return db;
+                return CreateSqliteDatabase(Path.Combine(rootPath, recoverDbFileName), new DbSchemaRecover(), log);
             }
 
             return new NullConnectionDatabase();
@@ -112,9 +110,7 @@ namespace DorbeVex.Common.DB
         {
             if (!string.IsNullOrEmpty(protectDbFileName))
             {
-                IDatabase db = CreateSqlLiteDatabase(Path.Combine(rootPath, protectDbFileName), new DbSchemaProtect(), log);
-                
-                return db;
+                return CreateSqliteDatabase(Path.Combine(rootPath, protectDbFileName), new DbSchemaProtect(), log);
             }
             
             return new NullConnectionDatabase();
@@ -123,13 +119,13 @@ namespace DorbeVex.Common.DB
         #endregion
 
         /// <summary>
-        /// Creates a SqlLiteDatabase or returns one if it already exist at the <paramref name="filePath"/> location.
+        /// Creates a SQLite database or returns one if it already exist at the <paramref name="filePath"/> location.
         /// </summary>
         /// <param name="filePath">The full file path where the database exist or should be created.</param>
         /// <param name="schema">The database schema to implement.</param>
         /// <param name="log">The log mechanism for the database.</param>
         /// <returns>The SQLiteDatabase instance.</returns>
-        private Database CreateSqlLiteDatabase(string filePath, DbSchema schema, ILog log)
+        private Database CreateSqliteDatabase(string filePath, DbSchema schema, ILog log)
         {
             Database database = new Database(new SqliteDatabaseAdapter(filePath))
             {

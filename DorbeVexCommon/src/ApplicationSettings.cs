@@ -710,10 +710,10 @@ namespace DorbeVex.Common
 		}
 
 		private static long _maxCacheSizeInBytes;
-		private static bool _maxCacheSizeRecovered;
+		private static bool _maxCacheSizeLoaded;
 
 		private static long _minCacheSizeInBytes;
-		private static bool _minCacheSizeRecovered;
+		private static bool _minCacheSizeLoaded;
 
 		private static string[] _uA_CacheSkipExtensionsList;
 		/// <summary>
@@ -739,16 +739,16 @@ namespace DorbeVex.Common
 		public static bool CanCache(long size)
 		{
 			// Check if de size permit the cache
-			if (!_maxCacheSizeRecovered)
+			if (!_minCacheSizeLoaded)
 			{
 				_minCacheSizeInBytes = GetLong(@"UA_MinCacheSizeInBytes").KB();
-				_maxCacheSizeRecovered = true;
+				_minCacheSizeLoaded = true;
 			}
 
-			if (!_minCacheSizeRecovered)
+			if (!_maxCacheSizeLoaded)
 			{
 				_maxCacheSizeInBytes = GetLong(@"UA_MaxCacheSizeInBytes").KB();
-				_minCacheSizeRecovered = true;
+				_maxCacheSizeLoaded = true;
 			}
 
 			return (size >= _minCacheSizeInBytes) && (size <= _maxCacheSizeInBytes);
@@ -758,9 +758,9 @@ namespace DorbeVex.Common
 		/// Splitting on both commas and spaces accepts "doc, docx" and "doc docx" alike. Null or
 		/// empty input gives an empty array, never null.
 		/// </summary>
-		private static string[] ParseSpecialTypes(string documentTypes)
+		private static string[] ParseSpecialTypes(string extensions)
 		{
-			return !string.IsNullOrEmpty(documentTypes) ? documentTypes.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+			return !string.IsNullOrEmpty(extensions) ? extensions.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
 		}
 
 		/// <summary>
@@ -774,7 +774,7 @@ namespace DorbeVex.Common
 				return default(DateTime);
 
 			var parameters = args.Split(new[]{ " ", "/" }, StringSplitOptions.RemoveEmptyEntries);
-			var endtimeParameter = parameters.FirstOrDefault(x => x.StartsWith("endtime", StringComparison.OrdinalIgnoreCase));
+			var endtimeParameter = parameters.FirstOrDefault(x => x.StartsWith(EndTimeParameter, StringComparison.OrdinalIgnoreCase));
 
 			if (!string.IsNullOrEmpty(endtimeParameter))
 			{

@@ -26,7 +26,7 @@ namespace DorbeVex.Common
 		/// </summary>
 		private static readonly string RebrandingFile = Path.Combine(ApplicationFolder, InternalConstants.AppSettings.RebrandingFile);
 
-		private static LogLevel _logLevelE = LogLevel.Error;
+		private static LogLevel _logLevel = LogLevel.Error;
 		private static bool _logLevelLoaded;
 		private static string _applicationFolder;
 
@@ -255,7 +255,7 @@ namespace DorbeVex.Common
 		/// Parsed once and cached. A missing or unknown value silently keeps Error, and the failed
 		/// parse is not retried.
 		/// </summary>
-		public static LogLevel LogLevelE
+		public static LogLevel LogLevel
 		{
 			get
 			{
@@ -264,12 +264,12 @@ namespace DorbeVex.Common
 					try
 					{
 						// Case-insensitive, so "debug" and "Debug" both match.
-						_logLevelE = (LogLevel)Enum.Parse(typeof(LogLevel), GetString(@"LogLevel"), true);
+						_logLevel = (LogLevel)Enum.Parse(typeof(LogLevel), GetString(@"LogLevel"), true);
 					}
 					catch { }
 					_logLevelLoaded = true;
 				}
-				return _logLevelE;
+				return _logLevel;
 			}
 		}
 

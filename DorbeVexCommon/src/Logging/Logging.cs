@@ -36,7 +36,7 @@ namespace DorbeVex.Common.Logging
         /// </summary>
         public static ILog GetLog(string name)
         {
-            return new FileLogger(ApplicationSettings.LogsFolder, Path.GetFileName(ApplicationSettings.LogFilePath), ApplicationSettings.LogLevelE, name);
+            return new FileLogger(ApplicationSettings.LogsFolder, Path.GetFileName(ApplicationSettings.LogFilePath), ApplicationSettings.LogLevel, name);
         }
 
         public static ILog GetLog(Type type)

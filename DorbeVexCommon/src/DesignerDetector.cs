@@ -11,7 +11,7 @@ namespace DorbeVex.Common
     public sealed class DesignerDetector
     {
         /// <summary>
-        /// Initializes a new instance of the DesignerDetetector class.
+        /// Initializes a new instance of the DesignerDetector class.
         /// </summary>
         public DesignerDetector()
         {
